@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class TreasureData : MonoBehaviour
+{
+    public int treasureValue = 0;
+    public GameObject[] treasures;
+
+    public void InitLevel()
+    {
+        // Each prefab is instantiated once as a child, at a random offset of up to 32 units on x
+        // and y.
+        foreach (GameObject treasure in treasures)
+        {
+            Object go = Instantiate(treasure);
+            ((GameObject)go).transform.parent = this.transform;
+            ((GameObject)go).transform.localPosition = new Vector3(Random.value*64 - 32, Random.value*64-32, 0);
+        }
+    }
+}
