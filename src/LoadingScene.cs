@@ -79,13 +79,13 @@ public class LoadingScene : BaseScene
 	
 	#region Finders And Updaters
 	
-	public void StartLoading(BaseSceneData loadingSceneData, bool showAds, bool showProgress = false, bool rate = false)
+	public void StartLoading(BaseSceneData sceneData, bool displayAds, bool showProgress = false, bool showRating = false)
 	{
 		// Wwise states mute enemy and trap sound while loading.
 		AkSoundEngine.SetState("Enemies_Volume","Mute");
 		AkSoundEngine.SetState("Traps_Volume","Mute");
 		
-		this.loadingSceneData = loadingSceneData;
+		this.loadingSceneData = sceneData;
 		loadingStart = Time.time;
 		LocalGameObject.SetActive(true);
 	
@@ -93,7 +93,7 @@ public class LoadingScene : BaseScene
 		UpdateProgress(showProgress);
 		
 		// Show ad if needed
-		if (showAds && MainEngine.ShouldDisplayAds)
+		if (displayAds && MainEngine.ShouldDisplayAds)
 		{
 			bool showChartBoost = MainEngine.Services.ChartboostInterstitials;
 			bool showPlayHaven = MainEngine.Services.PlayHavenInterstitials;
@@ -148,7 +148,7 @@ public class LoadingScene : BaseScene
 			MainEngine.Services.TotalAdsDisplayed++;
 		}
 		
-		if(rate)
+		if(showRating)
 		{
 			RateMe.askToRate("com.example.adventuregame", LocalizationManager.String("rate_title"), LocalizationManager.String("rate_message_Android"), LocalizationManager.String("rate_ratenow"), LocalizationManager.String("rate_asklater"), LocalizationManager.String("rate_nothanks"));
 		}

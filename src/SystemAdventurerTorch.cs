@@ -5,11 +5,11 @@ using UnityEngine;
 /// Controls the randomized torch light effect for the Adventurer group.
 /// </summary>
 [RequireComponent(typeof(FogVisionData))]
-[RequireComponent(typeof(AdventurerTorchData))]
+[RequireComponent(typeof(TorchData))]
 public class SystemAdventurerTorch : BaseSystem
 {
 	protected FogVisionData fogData;
-	protected AdventurerTorchData torchData;
+	protected TorchData torchData;
 	protected Sequence sequence;
 
 	protected override void Awake()
@@ -17,7 +17,7 @@ public class SystemAdventurerTorch : BaseSystem
 		base.Awake();
 		sequence = new Sequence(SequenceTimeSource.GameTime);
 		fogData = GetComponent<FogVisionData>();
-		torchData = GetComponent<AdventurerTorchData>();
+		torchData = GetComponent<TorchData>();
 		// The loop starts on the first sequence update, not inside Awake.
 		sequence.AddAction(Actions.UpdateOnce(ActionStartLoop));
 	}
@@ -36,8 +36,8 @@ public class SystemAdventurerTorch : BaseSystem
 
 	protected void SetTorchRange(float progress)
 	{
-		// SmoothStep eases the range from MinVisionRange at progress 0 to MaxVisionRange at 1.
-		fogData.Range = Mathf.SmoothStep(torchData.MinVisionRange, torchData.MaxVisionRange, progress);
+		// SmoothStep eases the range from MinRange at progress 0 to MaxRange at 1.
+		fogData.Range = Mathf.SmoothStep(torchData.MinRange, torchData.MaxRange, progress);
 	}
 
 	protected void FixedUpdate()

@@ -49,7 +49,7 @@ public class SystemApplyDamageOnTrigger : BaseSystem
             elapsedTime = 0f;
             foreach (AttackableData obj in attackedUnits)
             {
-                obj.AddAttack(damageData.AttackDescription);
+                obj.AddAttack(damageData.AttackDescription.Clone());
             }
         }
     }

@@ -217,7 +217,7 @@ public class SystemUnitDefense : BaseSystem {
 				}
 
 				if(unitStats.MonsterName == "bat") {
-					if(hero != null && hero.UnitStats.HeroClass == HeroClass.Mage && MainEngine.Equipments.IsEquipped(143)) {
+					if(hero != null && hero.UnitStats.HeroClass == HeroClass.Magic && MainEngine.Equipments.IsEquipped(143)) {
 						AchievementHelper.ReportProgress(AchievementHelper.BatBatBoy,1);
 					}
 					if(lastAttack == AttackFaction.Traps && lastAttacker != null) {

@@ -61,14 +61,14 @@ public class UnitStatsData : BaseComponent
         deadOnStart = false;
 
         // OnDestroy repeats this same test, so every registration has a matching unregistration.
-        if (monsterName != string.Empty)
+        if (!string.IsNullOrEmpty(monsterName) && GameScene.Instance != null)
         {
             GameScene.Instance.RegisterMonster(monsterName, this);
         }
     }
 
     public void OnDestroy() {
-        if (monsterName != string.Empty)
+        if (!string.IsNullOrEmpty(monsterName) && GameScene.Instance != null)
         {
             GameScene.Instance.UnregisterMonster(monsterName, this);
         }

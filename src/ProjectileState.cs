@@ -1,0 +1,9 @@
+/// <summary>
+/// Life of a projectile, driven by SystemProjectile.
+/// </summary>
+public enum ProjectileState
+{
+    Moving,
+    Exploding,
+    Destroyed,
+}

@@ -1,0 +1,53 @@
+// Stand-in for the Chartboost Android plug-in (ChartboostAndroid, ChartboostAndroidManager): no ad is ever
+// shown; every cache or show request is answered on the next frame with didFailToLoadInterstitialEvent.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class ChartboostAndroid
+{
+	/// <summary>Every request made, in order, e.g. "init", "cache:Default", "show:Default" (for tests).</summary>
+	public static readonly List<string> Requests = new List<string>();
+
+	public static void init(string appId, string appSignature, bool shouldRequestInterstitialsInFirstSession)
+	{
+		Requests.Add("init");
+		Debug.Log("[Chartboost] init (no ads in this build)");
+	}
+
+	/// <summary>No ad can be fetched: answered as a failed load.</summary>
+	public static void cacheInterstitial(string location)
+	{
+		Request("cache", location);
+	}
+
+	/// <summary>Nothing is shown: answered as a failed load, so no dismiss ever follows.</summary>
+	public static void showInterstitial(string location)
+	{
+		Request("show", location);
+	}
+
+	public static bool hasCachedInterstitial(string location) { return false; }
+
+	private static void Request(string kind, string location)
+	{
+		Requests.Add(kind + ":" + location);
+		Debug.Log("[Chartboost] " + kind + "Interstitial(" + location + "): no content");
+		NextFrame.Post(() => ChartboostAndroidManager.RaiseFailedToLoad(location));
+	}
+}
+
+public static class ChartboostAndroidManager
+{
+	public static event Action<string> didFailToLoadInterstitialEvent;
+	public static event Action<string> didCacheInterstitialEvent;
+	public static event Action<string> didShowInterstitialEvent;
+	public static event Action<string> didDismissInterstitialEvent;
+	public static event Action<string> didCloseInterstitialEvent;
+	public static event Action<string> didClickInterstitialEvent;
+
+	internal static void RaiseFailedToLoad(string location)
+	{
+		if (didFailToLoadInterstitialEvent != null) didFailToLoadInterstitialEvent(location);
+	}
+}

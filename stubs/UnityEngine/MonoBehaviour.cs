@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine.MonoBehaviour: the base of the game's scripts, with coroutines.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        [NonSerialized] internal bool started;
+        [NonSerialized] bool bound;
+        [NonSerialized] Action updateFn, fixedUpdateFn, lateUpdateFn;
+
+        internal override void EngineAwake() { Messages.Call(this, "Awake"); }
+        internal override void EngineEnable(bool on) { Messages.Call(this, on ? "OnEnable" : "OnDisable"); }
+
+        internal void CallStart() { started = true; Messages.Call(this, "Start"); }
+        internal void CallUpdate() { Bind(); if (updateFn != null) Messages.Guard(updateFn); }
+        internal void CallFixedUpdate() { Bind(); if (fixedUpdateFn != null) Messages.Guard(fixedUpdateFn); }
+        internal void CallLateUpdate() { Bind(); if (lateUpdateFn != null) Messages.Guard(lateUpdateFn); }
+        void Bind()
+        {
+            if (bound) return;
+            bound = true;
+            updateFn = Messages.Bind(this, "Update");
+            fixedUpdateFn = Messages.Bind(this, "FixedUpdate");
+            lateUpdateFn = Messages.Bind(this, "LateUpdate");
+        }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new ArgumentNullException("routine");
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine, null);
+        }
+        public Coroutine StartCoroutine(string methodName, object value = null)
+        {
+            System.Reflection.MethodInfo[] ms = Messages.Find(GetType(), methodName);
+            foreach (System.Reflection.MethodInfo m in ms)
+                if (typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+                {
+                    IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+                    Coroutine c = StartCoroutine(routine);
+                    if (c != null) c.methodName = methodName;
+                    return c;
+                }
+            Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+            return null;
+        }
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.routine == routine); }
+        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
+        public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
+        public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+    }
+}
