@@ -242,18 +242,7 @@ public class GameScene : BaseScene
 			}
 		}
 
-		// Each McGuffin takes the configured McGuffin of its rank: a uid, or a tier to draw from.
-		List<MacGuffinDescriptionData> mcGuffins = FindMacGuffins();
-		for (int i = 0; configuration != null && i < mcGuffins.Count && i < configuration.MacGuffins.Count; ++i)
-		{
-			int configured = configuration.MacGuffins[i];
-			MacGuffinDescription description = MainEngine.MacGuffins.GetMacGuffin(configured) ?? MainEngine.MacGuffins.GetRandomMacGuffinFromTier(configured);
-			if (description != null)
-			{
-				mcGuffins[i].id = description.uid;
-				mcGuffins[i].UpdateMacGuffin();
-			}
-		}
+		InitMacGuffins(configuration);
 		NotificationPoolData pool = FindNotificationPool();
 		if (pool != null && pool.macGuffinAvailableNotification != null)
 		{
@@ -324,6 +313,35 @@ public class GameScene : BaseScene
 			}
 		}
 		isLevelInitialized = true;
+	}
+
+	/// <summary>
+	/// The configuration counts McGuffins per tier ([1, 0, 2]: one of tier 1, two of tier 3). Each
+	/// is drawn from its tier, different from the others, and given to a placement picked at
+	/// random; placements left over keep their scene id (no known uid: a McGuffin that is not real).
+	/// </summary>
+	protected void InitMacGuffins(LevelConfiguration configuration)
+	{
+		List<MacGuffinDescriptionData> placements = FindMacGuffins();
+		List<int> used = new List<int>();
+		for (int tierIndex = 0; configuration != null && tierIndex < configuration.MacGuffins.Count; ++tierIndex)
+		{
+			int tier = tierIndex + 1;
+			for (int n = 0; n < configuration.MacGuffins[tierIndex] && placements.Count > 0; ++n)
+			{
+				List<MacGuffinDescription> candidates = MainEngine.MacGuffins.GetAllMacGuffins().FindAll(m => m.tier == tier && !used.Contains(m.uid));
+				MacGuffinDescription description = candidates.Count > 0 ? candidates[Random.Range(0, candidates.Count)] : MainEngine.MacGuffins.GetRandomMacGuffinFromTier(tier);
+				if (description == null)
+				{
+					continue;
+				}
+				MacGuffinDescriptionData placement = placements[Random.Range(0, placements.Count)];
+				placements.Remove(placement);
+				used.Add(description.uid);
+				placement.id = description.uid;
+				placement.UpdateMacGuffin();
+			}
+		}
 	}
 
 	// Within each randomizer group one value is drawn; the objects holding it are selected.

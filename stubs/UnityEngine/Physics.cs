@@ -59,12 +59,15 @@ namespace UnityEngine
         internal static void Step()
         {
             List<Collider> live = LiveColliders();
+            if (touching.Count == 0 && !live.Exists(c => c.isTrigger)) return;
             Shape[] shapes = new Shape[live.Count];
             for (int i = 0; i < shapes.Length; i++) shapes[i] = new Shape(live[i]);
+            // Sweep along x: only shapes whose x ranges overlap are compared.
+            Array.Sort(shapes, (p, q) => p.bounds.min.x.CompareTo(q.bounds.min.x));
             HashSet<long> now = new HashSet<long>();
             List<KeyValuePair<Collider, Collider>> entered = new List<KeyValuePair<Collider, Collider>>(), stayed = new List<KeyValuePair<Collider, Collider>>();
             for (int i = 0; i < shapes.Length; i++)
-                for (int j = i + 1; j < shapes.Length; j++)
+                for (int j = i + 1; j < shapes.Length && shapes[j].bounds.min.x <= shapes[i].bounds.max.x; j++)
                 {
                     Collider a = shapes[i].collider, b = shapes[j].collider;
                     if (!a.isTrigger && !b.isTrigger) continue;
