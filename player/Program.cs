@@ -19,6 +19,8 @@ public static class GamePlayer
 		component.targetFrameRate = 30;
 		component.playerIOGameID = "local-game";
 		component.playerIOConnectionID = "public";
+		// The analytics session lives with the engine; nothing in src adds it, and store analytics need it awake.
+		engine.AddComponent<GlobalFlurryManager>();
 		Resources.RegisterPrefab("Engine", engine);
 
 		Application.RegisterScene("MainMenu", () => new GameObject("MainMenu").AddComponent<MainMenuScene>());

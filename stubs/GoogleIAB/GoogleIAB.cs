@@ -15,6 +15,9 @@ public static class GoogleIAB
 	/// <summary>Every purchaseProduct call in order: product id and developer payload (for tests).</summary>
 	public static readonly List<(string ProductId, string DeveloperPayload)> PurchaseRequests = new List<(string ProductId, string DeveloperPayload)>();
 
+	/// <summary>Set by a test for a device without billing: init and queryInventory then answer with their failure events.</summary>
+	public static bool Unavailable;
+
 	/// <summary>Purchases completed by a test and not consumed yet.</summary>
 	internal static readonly List<GooglePurchase> Owned = new List<GooglePurchase>();
 
@@ -22,7 +25,8 @@ public static class GoogleIAB
 	public static void init(string publicKey)
 	{
 		Debug.Log("[GoogleIAB] init");
-		NextFrame.Post(GoogleIABManager.RaiseBillingSupported);
+		if (Unavailable) NextFrame.Post(() => GoogleIABManager.RaiseBillingNotSupported("Billing service unavailable"));
+		else NextFrame.Post(GoogleIABManager.RaiseBillingSupported);
 	}
 
 	/// <summary>Answers with one GoogleSkuInfo per id asked and the owned purchases (only test-completed ones).</summary>
@@ -31,6 +35,7 @@ public static class GoogleIAB
 		List<GoogleSkuInfo> infos = (skus ?? new string[0]).Select(id => SkuDetails.ContainsKey(id) ? SkuDetails[id] : new GoogleSkuInfo(id, id, "", "")).ToList();
 		List<GooglePurchase> owned = new List<GooglePurchase>(Owned);
 		Debug.Log("[GoogleIAB] queryInventory (" + infos.Count + " products)");
+		if (Unavailable) { NextFrame.Post(() => GoogleIABManager.RaiseQueryInventoryFailed("Billing service unavailable")); return; }
 		NextFrame.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(owned, infos));
 	}
 
@@ -57,9 +62,10 @@ public static class GoogleIAB
 		});
 	}
 
-	/// <summary>Forgets requests, owned purchases and registered details (for tests).</summary>
+	/// <summary>Forgets requests, owned purchases, registered details and Unavailable (for tests).</summary>
 	public static void Reset()
 	{
+		Unavailable = false;
 		SkuDetails.Clear();
 		PurchaseRequests.Clear();
 		Owned.Clear();

@@ -17,6 +17,9 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
         float m_Aspect = -1f;
+        // Where the view's centre sits from the camera's position, in its local units (an off-centre projection:
+        // the tk2d camera puts its position at the bottom-left corner of the view).
+        public Vector2 centerOffset { get; set; }
 
         // Width / height of the view; set explicitly or taken from the pixel size.
         public float aspect
@@ -58,12 +61,12 @@ namespace UnityEngine
         public Vector3 ViewportToWorldPoint(Vector3 v)
         {
             float halfH = orthographic ? orthographicSize : (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * v.z;
-            Vector3 local = new Vector3((v.x * 2f - 1f) * halfH * aspect, (v.y * 2f - 1f) * halfH, v.z);
+            Vector3 local = new Vector3((v.x * 2f - 1f) * halfH * aspect + centerOffset.x, (v.y * 2f - 1f) * halfH + centerOffset.y, v.z);
             return transform.position + transform.rotation * local;
         }
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position) - (Vector3)centerOffset;
             float halfH = orthographic ? orthographicSize : (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * local.z;
             if (halfH == 0f) return new Vector3(0.5f, 0.5f, local.z);
             return new Vector3(local.x / (halfH * aspect) * 0.5f + 0.5f, local.y / halfH * 0.5f + 0.5f, local.z);

@@ -65,6 +65,7 @@ public class tk2dCamera : MonoBehaviour
         }
         cam.orthographic = true;
         cam.orthographicSize = ScaledResolution.y / 2f;
+        cam.centerOffset = ScaledResolution / 2f;
     }
 
     protected void Awake()
