@@ -50,6 +50,13 @@ public class PickableData : MonoBehaviour {
 		pickerType = GetComponent<PickerData>();
 	}
 
+	// A picker's body touching the item picks it (also once a scattered drop has landed).
+	private void OnTriggerStay(Collider other) {
+		if (other.attachedRigidbody != null) {
+			CollidingBody = other.attachedRigidbody;
+		}
+	}
+
 	/// <summary>
 	/// A scatter drop turns picking off until pickEnabled is set again.
 	/// </summary>

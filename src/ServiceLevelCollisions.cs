@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Each fixed step, shortens Velocity so the collision rect stops short of non-walkable tiles. The
-/// change is made per axis, against the tiles the rect spans now.
+/// Each fixed step, shortens Velocity so the collision rect stops short of non-walkable tiles, then
+/// moves the unit by it. The change is made per axis, against the tiles the rect spans now.
 /// </summary>
 [RequireComponent(typeof(MovementData))]
 public class ServiceLevelCollisions : BaseSystem
@@ -113,6 +113,8 @@ public class ServiceLevelCollisions : BaseSystem
         }
 
         movementData.Velocity = nextVelocity;
+        // Nothing else moves a unit: it steps by the velocity that stops short of the walls.
+        LocalTransform.position += (Vector3)nextVelocity;
     }
 
     /// <summary>

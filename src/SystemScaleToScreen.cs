@@ -38,7 +38,7 @@ public class SystemScaleToScreen : BaseSystem
 
             if (scaleY)
             {
-                // The height ratio is negated. A 768 screen and a 192 sprite give a Y scale of -4.
+                // The extents height is negative (tk2d), so it is negated: a 768 screen and a 192 sprite give 4.
                 scaleYValue = -LocalScene.FindTkCameraUI().ScreenExtents.height / sprite.dimensions.y;
             }
 

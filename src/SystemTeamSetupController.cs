@@ -741,11 +741,7 @@ public class SystemTeamSetupController : BaseSystem {
 			PostUnlockAllAchievement(tier, heroClass);
 		}
 
-		tk2dUIItem uiItem = equipPanel.GetComponent<tk2dUIItem>();
-		if(uiItem != null) {
-			uiItem.OnDownUIItem += OnItemDown;
-			uiItem.OnReleaseUIItem += OnItemRelease;
-		}
+		// AddEquipmentToList already subscribed this panel's taps; subscribing again made one tap equip twice.
 
 		UpdateMacGuffinCounts();
 

@@ -28,6 +28,7 @@ public static class TestGame
 		ClearStatic(typeof(ChartboostHelper), "initialized");
 		ClearStatic(typeof(ChartboostHelper), "isShowingAd");
 		ClearStatic(typeof(AchievementHelper), "didRetroactiveGearUnlockCheck");
+		((System.Collections.IDictionary)typeof(AchievementHelper).GetField("progress", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		AkSoundEngine.Reset();
 		GoogleIAB.Reset();
 		FlurryAndroid.Reset();

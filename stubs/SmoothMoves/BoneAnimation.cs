@@ -35,6 +35,18 @@ namespace SmoothMoves
             return s;
         }
 
+        // A copy (Instantiate) has the clips of its prefab, stopped.
+        internal override void EngineCloned(Component source)
+        {
+            foreach (BoneAnimationState s in ((BoneAnimation)source).clips)
+            {
+                BoneAnimationState copy = AddClip(s.name, s.length, s.wrapMode);
+                copy.layer = s.layer;
+                copy.speed = s.speed;
+                copy.userTriggers.AddRange(s.userTriggers);
+            }
+        }
+
         public void RegisterUserTriggerDelegate(UserTriggerDelegate d)
         {
             userTriggerDelegates.Add(d);

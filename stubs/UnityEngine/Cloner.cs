@@ -33,7 +33,7 @@ namespace UnityEngine
                 GameObject clone = CloneTree(sourceGo, map);
                 PlayerLoop.creatingAsset = wasAsset;
                 foreach (KeyValuePair<Object, Object> pair in map)
-                    if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map, 0);
+                    if (pair.Key is Component && !(pair.Key is Transform)) { CopyFields(pair.Key, pair.Value, map, 0); ((Component)pair.Value).EngineCloned((Component)pair.Key); }
                 clone.name = sourceGo.name + "(Clone)";
                 if (position.HasValue) clone.transform.position = position.Value;
                 if (rotation.HasValue) clone.transform.rotation = rotation.Value;

@@ -41,6 +41,9 @@ namespace UnityEngine
 
         // The engine's one-time wake-up when the object first becomes active in the scene (MonoBehaviour: Awake).
         internal virtual void EngineAwake() { }
+
+        // Instantiate: after the serialized fields are copied, the copy takes what the stand-in keeps outside them.
+        internal virtual void EngineCloned(Component source) { }
     }
 
     public class Behaviour : Component
