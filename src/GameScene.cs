@@ -430,7 +430,7 @@ public class GameScene : BaseScene
 	protected void UpdateExits(LevelState state)
 	{
 		ServiceAdventurerPartyMember leader = AdventurerParty != null ? AdventurerParty.Leader : null;
-		bool hasFog = fog != null && fog.enabled && fog.gameObject.activeInHierarchy;
+		bool hasFog = fog != null && fog.enabled && fog.gameObject.activeSelf;
 		foreach (ExitAreaData exit in FindExitAreaData())
 		{
 			if (exit == null || !exit.isExit)
