@@ -242,6 +242,16 @@ public class GameScene : BaseScene
 			}
 		}
 
+		// The heroes start with their saved gear, stats and health.
+		foreach (SystemAdventurerAI hero in GetComponentsInChildren<SystemAdventurerAI>(true))
+		{
+			UnitStatsData heroStats = hero.GetComponent<UnitStatsData>();
+			CharacterSaveState save = MainEngine.PlayerProgress.CharacterSaveStates[(int)heroStats.HeroClass];
+			heroStats.InitFromCharacterSave(save);
+			hero.GetComponent<ServiceUnitAttack>().InitFromCharacterSave(save);
+			hero.GetComponent<UnitAnimationData>().InitFromCharacterSave(save);
+		}
+
 		InitMacGuffins(configuration);
 		NotificationPoolData pool = FindNotificationPool();
 		if (pool != null && pool.macGuffinAvailableNotification != null)

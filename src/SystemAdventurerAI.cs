@@ -432,7 +432,7 @@ public class SystemAdventurerAI : BaseSystem
                 }
                 else
                 {
-                    movement.Seek(intent.Position);
+                    movement.Pathfind(intent.Position);
                 }
                 break;
 
