@@ -22,6 +22,7 @@ public static class TestGame
 	{
 		PlayerLoop.Reset();
 		PlayerLoop.RethrowExceptions = true;
+		UnityEngine.Random.seed = 1;
 		ClearStatic(typeof(MainEngine), "mainEngine");
 		ClearStatic(typeof(MainEngine), "checkForOnlineUpdates");
 		ClearStatic(typeof(LocalizationManager), "localizationManager");
