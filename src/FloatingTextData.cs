@@ -18,7 +18,7 @@ public class FloatingTextData : MonoBehaviour
     public string Text
     {
         get { return text; }
-        set { text = value; TextMesh.text = value; TextMesh.Commit(); }
+        set { text = value; TextMesh.SetText(value); }
     }
 
     public Color Color

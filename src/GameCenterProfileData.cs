@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 /// <summary>
-/// A friend's profile (name and picture), shown on a tombstone where the friend fell.
+/// A player's profile (name and picture): a friend's on a tombstone where the friend fell, or
+/// the local player's (GooglePlayProfileData).
 /// </summary>
 public class GameCenterProfileData : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The level's state and escape timer. SystemLevelState runs the state machine on it; the given
+/// The level's state and escape timer. SystemLevelState runs the state machine on it; other
 /// systems and GameScene set the state.
 /// </summary>
 public class LevelStateData : MonoBehaviour

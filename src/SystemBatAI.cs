@@ -173,9 +173,12 @@ public class SystemBatAI : BaseSystem
 		}
 		
 		// Any attacker with AttackableData, of any faction, becomes this bat's target and then the
-		// whole swarm's.
+		// whole swarm's. A bomb's blast has no attacker.
 		AttackableData attackableData = null;
-		attackableData = description.Attacker.GetComponent<AttackableData>();
+		if (description.Attacker != null)
+		{
+			attackableData = description.Attacker.GetComponent<AttackableData>();
+		}
 		
 		if (attackableData != null)
 		{

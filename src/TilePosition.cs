@@ -13,9 +13,4 @@ public struct TilePosition
 		this.x = x;
 		this.y = y;
 	}
-
-	public override string ToString()
-	{
-		return "(" + x + ", " + y + ")";
-	}
 }

@@ -257,7 +257,6 @@ public class GameInterfaceTests
 	{
 		Input.PressKey(KeyCode.Escape);
 		PlayerLoop.Step();
-		Input.ReleaseKey(KeyCode.Escape);
 		PlayerLoop.Step();
 	}
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -9,14 +8,6 @@ using Xunit;
 // MainEngine's PlayerProgress, CurrencyManager and Configuration.
 public class ProgressTests
 {
-	// A fresh install booted to the main menu. AchievementHelper keeps its steps in a static dictionary that
-	// TestGame does not clear, so it is forgotten here as a new process would.
-	static void Boot()
-	{
-		TestGame.Start();
-		Assert.True(GamePlayer.Boot(600), "the main menu did not become active");
-	}
-
 	// A new start on the same data folder: the preferences are on disk, the engine's statics are cleared as
 	// TestGame.Start does, and the game boots again on the given folder.
 	static void Restart(string dataFolder)
@@ -34,7 +25,7 @@ public class ProgressTests
 	[Fact]
 	public void FirstRunEquipsTheBasicGearAndANewStartReadsTheSavedProgressBack()
 	{
-		Boot();
+		TestGame.Boot();
 		PlayerProgress progress = MainEngine.PlayerProgress;
 		Assert.Equal(MainEngine.Equipments.GetAllEquipmentForTier(0).Select(e => e.uid).OrderBy(u => u), progress.UnlockedEquipment.OrderBy(u => u));
 		for (int i = 0; i < 3; i++)
@@ -87,7 +78,7 @@ public class ProgressTests
 	[Fact]
 	public void TheWalletAddsSpendsAndKeepsItsBalancesAndFlagsAcrossAStart()
 	{
-		Boot();
+		TestGame.Boot();
 		CurrencyManager wallet = MainEngine.CurrencyManager;
 		Assert.Equal(200, wallet.GetCurrencyValue(CurrencyType.Standard));
 		Assert.Equal(35, wallet.GetCurrencyValue(CurrencyType.Premium));
@@ -120,7 +111,7 @@ public class ProgressTests
 	[Fact]
 	public void ASpendBeyondTheBalanceIsRefusedAndChangesNothing()
 	{
-		Boot();
+		TestGame.Boot();
 		CurrencyManager wallet = MainEngine.CurrencyManager;
 		Assert.False(wallet.SpendCurrency(CurrencyType.Standard, 201));
 		Assert.Equal(200, wallet.GetCurrencyValue(CurrencyType.Standard));
@@ -135,7 +126,7 @@ public class ProgressTests
 	[Fact]
 	public void CollectedMacGuffinsAreCountedAndReportTheirTierAchievements()
 	{
-		Boot();
+		TestGame.Boot();
 		PlayerProgress progress = MainEngine.PlayerProgress;
 		int before = Social.ReportedProgress.Count;
 		foreach (int id in new[] { 100, 200, 300, 100 })
@@ -168,7 +159,7 @@ public class ProgressTests
 	[Fact]
 	public void ExpeditionsStartWithOrWithoutTheStateAndEndAndResume()
 	{
-		Boot();
+		TestGame.Boot();
 		PlayerProgress progress = MainEngine.PlayerProgress;
 		ExpeditionState expedition = progress.ExpeditionState;
 
@@ -222,7 +213,7 @@ public class ProgressTests
 	[Fact]
 	public void HeroStatsComeFromTheGearAndDriveTheCombatRules()
 	{
-		Boot();
+		TestGame.Boot();
 		EquipmentStore store = MainEngine.Equipments;
 		CombatRules rules = MainEngine.CombatRules;
 		CharacterSaveState knight = MainEngine.PlayerProgress.TankState;
@@ -262,7 +253,7 @@ public class ProgressTests
 	[Fact]
 	public void GearUnlocksWithTheMacGuffinsOwnedOrWithGemsForOneMissing()
 	{
-		Boot();
+		TestGame.Boot();
 		PlayerProgress progress = MainEngine.PlayerProgress;
 		EquipmentData basicSword = Gear(1000), ironSword = Gear(1010), goldenSword = Gear(1030);
 		int missing;
@@ -298,7 +289,7 @@ public class ProgressTests
 	[Fact]
 	public void ALevelPackWrapsPastItsLastLevelWithTheLoopSettings()
 	{
-		Boot();
+		TestGame.Boot();
 		LevelStore levels = MainEngine.Levels;
 		LevelConfiguration last = levels.GetLevelConfiguration("main", 3);
 		Assert.Equal(new object[] { "Caves-hard-1", 10, 300 }, new object[] { last.SceneName, last.MonsterLevel, last.TotalGoldDrop });
@@ -323,7 +314,7 @@ public class ProgressTests
 	[Fact]
 	public void EntriesOutsideTheAppVersionRangeAreDropped()
 	{
-		Boot();
+		TestGame.Boot();
 		Assert.Equal("1.0", MainEngine.AppVersion.ToString());
 
 		EquipmentStore equipment = new EquipmentStore();
@@ -350,7 +341,7 @@ public class ProgressTests
 	[Fact]
 	public void ConsumableRefillsStayWithinTheConfiguredCapacities()
 	{
-		Boot();
+		TestGame.Boot();
 		InventoryState inventory = MainEngine.PlayerProgress.InventoryState;
 		Assert.True(inventory.CanRefillHealingPotions());
 		inventory.RefillHealingPotionCount();

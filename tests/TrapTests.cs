@@ -180,11 +180,16 @@ public class TrapTests
 		Assert.True(secret.IsAvailable && secret.closedPassageRoot.activeSelf && !secret.passageRoot.activeSelf);
 		Assert.Equal(1, level.Stats.GetValue(GameplayEventInt.SecretsCreated));
 
+		SystemBatSwarm swarm = CombatTests.Swarm(level, level.Tile(3, 5), 1, 0f);
+		UnitStatsData bat = swarm.GetComponentInChildren<UnitStatsData>();
+		float batHealth = bat.Health;
 		BombActiveData bomb = Bomb(level, level.Tile(3, 4));
 		PlayerLoop.StepSeconds(0.5f);
 		Assert.False(secret.IsOpen);
 		TestGame.StepUntil(() => bomb == null, 300);
 		Assert.Equal(50f, level.Knight.UnitStats.Health);
+		Assert.Equal(batHealth / 2f, bat.Health);
+		UnityEngine.Object.Destroy(swarm.gameObject);
 		Assert.True(secret.IsOpen && secret.passageRoot.activeSelf && !secret.closedPassageRoot.activeSelf);
 		Assert.Equal(1, level.Stats.GetValue(GameplayEventInt.SecretsFound));
 		Assert.True(secret.fogBlocker.enabled);

@@ -27,8 +27,6 @@ public static class ChartboostAndroid
 		Request("show", location);
 	}
 
-	public static bool hasCachedInterstitial(string location) { return false; }
-
 	private static void Request(string kind, string location)
 	{
 		Requests.Add(kind + ":" + location);
@@ -40,11 +38,8 @@ public static class ChartboostAndroid
 public static class ChartboostAndroidManager
 {
 	public static event Action<string> didFailToLoadInterstitialEvent;
-	public static event Action<string> didCacheInterstitialEvent;
-	public static event Action<string> didShowInterstitialEvent;
 	public static event Action<string> didDismissInterstitialEvent;
 	public static event Action<string> didCloseInterstitialEvent;
-	public static event Action<string> didClickInterstitialEvent;
 
 	internal static void RaiseFailedToLoad(string location)
 	{

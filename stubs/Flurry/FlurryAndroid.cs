@@ -7,26 +7,19 @@ public static class FlurryAndroid
 	/// <summary>Every logged event in order: name, parameters (null when none) and whether it is timed.</summary>
 	public static readonly List<(string Name, Dictionary<string, string> Parameters, bool Timed)> LoggedEvents =
 		new List<(string Name, Dictionary<string, string> Parameters, bool Timed)>();
-	/// <summary>The timed events ended, in order.</summary>
-	public static readonly List<string> EndedTimedEvents = new List<string>();
-	public static bool SessionActive { get; private set; }
-	public static string UserId { get; private set; }
 
 	public static void onStartSession(string apiKey, bool initializeInAppPurchases, bool enableLogging)
 	{
-		SessionActive = true;
 		Debug.Log("[Flurry] session start");
 	}
 
 	public static void onEndSession()
 	{
-		SessionActive = false;
 		Debug.Log("[Flurry] session end");
 	}
 
 	public static void setUserID(string userId)
 	{
-		UserId = userId;
 		Debug.Log("[Flurry] user id " + userId);
 	}
 
@@ -44,7 +37,6 @@ public static class FlurryAndroid
 
 	public static void endTimedEvent(string eventName)
 	{
-		EndedTimedEvents.Add(eventName);
 		Debug.Log("[Flurry] end " + eventName);
 	}
 
@@ -52,8 +44,5 @@ public static class FlurryAndroid
 	public static void Reset()
 	{
 		LoggedEvents.Clear();
-		EndedTimedEvents.Clear();
-		SessionActive = false;
-		UserId = null;
 	}
 }

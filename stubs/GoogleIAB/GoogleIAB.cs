@@ -39,8 +39,6 @@ public static class GoogleIAB
 		NextFrame.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(owned, infos));
 	}
 
-	public static void purchaseProduct(string sku) { purchaseProduct(sku, ""); }
-
 	/// <summary>No payment service: answered with purchaseFailedEvent on the next frame.</summary>
 	public static void purchaseProduct(string sku, string developerPayload)
 	{

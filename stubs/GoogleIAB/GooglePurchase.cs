@@ -5,7 +5,6 @@ public class GooglePurchase
 	public string orderId;
 	public string developerPayload;
 
-	public GooglePurchase() { }
 	public GooglePurchase(string productId, string orderId, string developerPayload)
 	{
 		this.productId = productId;

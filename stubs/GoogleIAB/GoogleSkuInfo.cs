@@ -5,9 +5,7 @@ public class GoogleSkuInfo
 	public string title;
 	public string description;
 	public string price;
-	public string type = "inapp";
 
-	public GoogleSkuInfo() { }
 	public GoogleSkuInfo(string productId, string title, string description, string price)
 	{
 		this.productId = productId;

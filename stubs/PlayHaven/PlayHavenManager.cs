@@ -5,15 +5,10 @@ using UnityEngine;
 
 namespace PlayHaven
 {
-	public enum DismissType { Unknown, ContentUnitTriggered, CloseButtonTriggered, ApplicationTriggered, NoContentTriggered }
+	public enum DismissType { NoContentTriggered = 4 }
 
-	public class Error
-	{
-		public int code;
-		public string description;
-		public Error(int code, string description) { this.code = code; this.description = description; }
-		public override string ToString() { return code + ": " + description; }
-	}
+	/// <summary>A request error; none is ever raised here, as no request reaches a server.</summary>
+	public class Error { }
 
 	public delegate void DismissHandler(int requestId, DismissType dismissType);
 	public delegate void ErrorHandler(int requestId, Error error);

@@ -5,7 +5,6 @@ using UnityEngine;
 
 namespace PlayerIOClient
 {
-	public delegate void Callback();
 	public delegate void Callback<T>(T value);
 
 	public static class PlayerIO
@@ -16,16 +15,11 @@ namespace PlayerIOClient
 		/// </summary>
 		public static string GameFSFolder;
 
-		/// <summary>The behaviour the real client runs its callbacks on (kept, not needed here).</summary>
-		public static MonoBehaviour Host { get; private set; }
-
-		public static void UnityInit(MonoBehaviour behaviour)
-		{
-			Host = behaviour;
-		}
+		/// <summary>The real client runs its callbacks on this behaviour; here Connect answers at once, so none is needed.</summary>
+		public static void UnityInit(MonoBehaviour behaviour) { }
 
 		/// <summary>The GameFS folder in force: GameFSFolder, else PLAYERIO_GAMEFS, else null.</summary>
-		public static string ResolveGameFSFolder()
+		private static string ResolveGameFSFolder()
 		{
 			string folder = string.IsNullOrEmpty(GameFSFolder) ? System.Environment.GetEnvironmentVariable("PLAYERIO_GAMEFS") : GameFSFolder;
 			return string.IsNullOrEmpty(folder) ? null : folder;
@@ -48,25 +42,23 @@ namespace PlayerIOClient
 				if (errorCallback != null) errorCallback(error);
 				return;
 			}
-			Client client = new Client(userId, new GameFS(gameId, Path.GetFullPath(folder)));
+			Client client = new Client(new GameFS(Path.GetFullPath(folder)));
 			if (successCallback != null) successCallback(client);
 		}
 	}
 
 	public class Client
 	{
-		public string ConnectUserId { get; private set; }
 		public GameFS GameFS { get; private set; }
 
-		internal Client(string connectUserId, GameFS gameFS) { ConnectUserId = connectUserId; GameFS = gameFS; }
+		internal Client(GameFS gameFS) { GameFS = gameFS; }
 	}
 
 	public class GameFS
 	{
-		private readonly string gameId;
 		private readonly string folder;
 
-		internal GameFS(string gameId, string folder) { this.gameId = gameId; this.folder = folder; }
+		internal GameFS(string folder) { this.folder = folder; }
 
 		/// <summary>A file: URL for the path inside the GameFS folder (the file need not exist; WWW reports that).</summary>
 		public string GetUrl(string path)
@@ -74,12 +66,9 @@ namespace PlayerIOClient
 			string relative = (path ?? "").TrimStart('/', '\\').Replace('/', Path.DirectorySeparatorChar);
 			return new Uri(Path.GetFullPath(Path.Combine(folder, relative))).AbsoluteUri;
 		}
-
-		/// <summary>The same URL: a local file has no secure variant.</summary>
-		public string GetUrl(string path, bool secure) { return GetUrl(path); }
 	}
 
-	public enum ErrorCode { GeneralError, InternalError, UnknownGame, UnknownConnection, InvalidAuth }
+	public enum ErrorCode { GeneralError }
 
 	public class PlayerIOError : Exception
 	{

@@ -24,14 +24,6 @@ namespace SimpleJSON
 		/// <summary>Appends the item (an array has no keys, so the key is ignored).</summary>
 		public override void Add(string key, JSONNode item) { list.Add(OrNull(item)); }
 
-		public JSONNode Remove(int index)
-		{
-			if (index < 0 || index >= list.Count) return null;
-			JSONNode node = list[index];
-			list.RemoveAt(index);
-			return node;
-		}
-
 		internal override void WriteTo(StringBuilder sb)
 		{
 			sb.Append('[');

@@ -27,14 +27,6 @@ namespace SimpleJSON
 		/// <summary>Adds or replaces the entry; a null key gets a fresh unique key.</summary>
 		public override void Add(string key, JSONNode item) { dict[key ?? Guid.NewGuid().ToString()] = OrNull(item); }
 
-		public override JSONNode Remove(string key)
-		{
-			JSONNode node;
-			if (!dict.TryGetValue(key, out node)) return null;
-			dict.Remove(key);
-			return node;
-		}
-
 		public IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator() { return dict.ToList().GetEnumerator(); }
 
 		internal override void WriteTo(StringBuilder sb)

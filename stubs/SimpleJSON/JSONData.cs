@@ -15,7 +15,6 @@ namespace SimpleJSON
 		public JSONData(string value) : this(value ?? "", Kind.String) { }
 		public JSONData(int value) : this(value.ToString(CultureInfo.InvariantCulture), Kind.Number) { }
 		public JSONData(float value) : this(value.ToString("R", CultureInfo.InvariantCulture), Kind.Number) { }
-		public JSONData(double value) : this(value.ToString("R", CultureInfo.InvariantCulture), Kind.Number) { }
 		public JSONData(bool value) : this(value ? "true" : "false", Kind.Bool) { }
 
 		internal static JSONData CreateNumber(string literal) { return new JSONData(literal, Kind.Number); }

@@ -1,12 +1,11 @@
 // Stand-in for SimpleJSON's JSONLazyCreator: what a missing key or index reads as.
-using System.Collections.Generic;
 using System.Text;
 
 namespace SimpleJSON
 {
 	/// <summary>
 	/// A missing entry: compares equal to null, reads as "" / 0 / false, and becomes a real entry of its
-	/// parent the first time something is stored through it (an indexer set, Add or AsArray/AsObject).
+	/// parent the first time something is stored through it (an indexer set, Add or AsArray).
 	/// </summary>
 	internal class JSONLazyCreator : JSONNode
 	{
@@ -41,7 +40,6 @@ namespace SimpleJSON
 			Create(key == null ? (JSONNode)new JSONArray() : new JSONClass()).Add(key, item);
 		}
 		public override JSONArray AsArray { get { return Create(new JSONArray()) as JSONArray; } }
-		public override JSONClass AsObject { get { return Create(new JSONClass()) as JSONClass; } }
 		internal override bool IsNull { get { return true; } }
 		internal override void WriteTo(StringBuilder sb) { sb.Append("null"); }
 		public override string ToString() { return ""; }

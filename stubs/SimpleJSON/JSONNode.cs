@@ -29,7 +29,6 @@ namespace SimpleJSON
 
 		public virtual void Add(string key, JSONNode item) { throw new InvalidOperationException("cannot add to JSON " + GetType().Name); }
 		public void Add(JSONNode item) { Add(null, item); }
-		public virtual JSONNode Remove(string key) { return null; }
 
 		public int AsInt
 		{
@@ -55,7 +54,6 @@ namespace SimpleJSON
 			}
 		}
 		public virtual JSONArray AsArray { get { return this as JSONArray; } }
-		public virtual JSONClass AsObject { get { return this as JSONClass; } }
 
 		/// <summary>True for a missing node and a JSON null: both compare equal to null.</summary>
 		internal virtual bool IsNull { get { return false; } }

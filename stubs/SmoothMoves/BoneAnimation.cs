@@ -57,15 +57,6 @@ namespace SmoothMoves
             userTriggerDelegates.Remove(d);
         }
 
-        public bool isPlaying
-        {
-            get
-            {
-                foreach (BoneAnimationState s in clips) { if (s.enabled) { return true; } }
-                return false;
-            }
-        }
-
         public bool IsPlaying(string clipName)
         {
             return clips.Contains(clipName) && clips[clipName].enabled;
@@ -97,7 +88,7 @@ namespace SmoothMoves
                     StopState(other);
                 }
             }
-            StartState(s, 1f);
+            StartState(s);
             return true;
         }
 
@@ -107,13 +98,13 @@ namespace SmoothMoves
             Play(clipName, mode);
         }
 
-        /// <summary>Plays the clip at the target weight over the others, which keep playing.</summary>
+        /// <summary>Plays the clip over the others, which keep playing (with nothing drawn, the weight has no effect).</summary>
         public void Blend(string clipName, float targetWeight = 1f, float fadeLength = 0.3f)
         {
             BoneAnimationState s = Find(clipName);
             if (s != null)
             {
-                StartState(s, targetWeight);
+                StartState(s);
             }
         }
 
@@ -121,11 +112,6 @@ namespace SmoothMoves
         public void Stop()
         {
             foreach (BoneAnimationState s in clips) { StopState(s); }
-        }
-
-        public void Stop(string clipName)
-        {
-            if (clips.Contains(clipName)) { StopState(clips[clipName]); }
         }
 
         /// <summary>Rebuilds the bone mesh at once in SmoothMoves; there is no mesh here, and the swaps are already in TextureSwaps.</summary>
@@ -146,7 +132,7 @@ namespace SmoothMoves
             TextureSwaps.Add(new BoneTextureSwap
             {
                 boneName = boneName, originalAtlasName = originalAtlasName, originalTextureName = originalTextureName,
-                newAtlasName = newAtlasName, newTextureName = newTextureName
+                newAtlasName = newAtlasName
             });
         }
 
@@ -166,14 +152,13 @@ namespace SmoothMoves
             return null;
         }
 
-        protected static void StartState(BoneAnimationState s, float weight)
+        protected static void StartState(BoneAnimationState s)
         {
             if (!s.enabled)
             {
                 s.time = 0f;
                 s.enabled = true;
             }
-            s.weight = weight;
         }
 
         protected static void StopState(BoneAnimationState s)
@@ -253,8 +238,7 @@ namespace SmoothMoves
                 {
                     UserTriggerEvent e = new UserTriggerEvent
                     {
-                        animationName = s.name, tag = t.Value, time = t.Key,
-                        normalizedTime = s.length > 0f ? t.Key / s.length : 0f
+                        tag = t.Value
                     };
                     foreach (UserTriggerDelegate d in userTriggerDelegates.ToArray())
                     {

@@ -11,7 +11,6 @@ namespace SmoothMoves
         public WrapMode wrapMode;
         public int layer;
         public float speed = 1f;
-        public float weight = 1f;
         /// <summary>Seconds into the clip.</summary>
         public float time;
         /// <summary>True while the clip plays.</summary>
@@ -24,12 +23,6 @@ namespace SmoothMoves
             this.name = name;
             this.length = length;
             this.wrapMode = wrapMode;
-        }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
         }
 
         public bool Loops { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }

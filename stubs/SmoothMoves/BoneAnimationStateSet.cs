@@ -28,8 +28,6 @@ namespace SmoothMoves
             return name != null && states.ContainsKey(name);
         }
 
-        public int Count { get { return states.Count; } }
-
         public IEnumerator<BoneAnimationState> GetEnumerator() { return states.Values.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

@@ -7,6 +7,5 @@ namespace SmoothMoves
         public string originalAtlasName;
         public string originalTextureName;
         public string newAtlasName;
-        public string newTextureName;
     }
 }

@@ -12,8 +12,5 @@ namespace SmoothMoves
         {
             atlas = newAtlas;
         }
-
-        /// <summary>The name of the shown texture in the atlas, "" if unknown.</summary>
-        public string TextureName { get { return atlas != null ? atlas.GetNameFromTextureGUID(textureGUID) : ""; } }
     }
 }

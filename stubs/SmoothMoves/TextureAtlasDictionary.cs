@@ -7,11 +7,5 @@ namespace SmoothMoves
     {
         public List<string> keys = new List<string>();
         public List<TextureAtlas> data = new List<TextureAtlas>();
-
-        public void Add(string key, TextureAtlas atlas)
-        {
-            keys.Add(key);
-            data.Add(atlas);
-        }
     }
 }

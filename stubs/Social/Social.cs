@@ -12,8 +12,6 @@ namespace UnityEngine
 
 		/// <summary>Every ReportProgress call in order: achievement id and progress (each answered false).</summary>
 		public static readonly List<(string Id, double Progress)> ReportedProgress = new List<(string Id, double Progress)>();
-		/// <summary>Every ReportScore call in order: leaderboard id and score (each answered false).</summary>
-		public static readonly List<(string Board, long Score)> ReportedScores = new List<(string Board, long Score)>();
 
 		public static ILocalUser localUser { get { return user; } }
 
@@ -26,46 +24,31 @@ namespace UnityEngine
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
-			ReportedScores.Add((board, score));
 			Debug.Log("[Social] ReportScore " + board + " " + score + ": not signed in");
 			if (callback != null) callback(false);
-		}
-
-		/// <summary>Not signed in: no achievements.</summary>
-		public static void LoadAchievements(Action<IAchievement[]> callback)
-		{
-			if (callback != null) callback(new IAchievement[0]);
 		}
 
 		public static void ShowAchievementsUI() { Debug.Log("[Social] achievements UI: not signed in"); }
 		public static void ShowLeaderboardUI() { Debug.Log("[Social] leaderboard UI: not signed in"); }
 
-		/// <summary>Forgets the recorded reports (for tests).</summary>
+		/// <summary>Forgets the recorded progress reports (for tests).</summary>
 		public static void Reset()
 		{
 			ReportedProgress.Clear();
-			ReportedScores.Clear();
 		}
 
-		/// <summary>The local player: never signed in, with no name, id, friends or picture.</summary>
+		/// <summary>The local player: never signed in, with no name or picture.</summary>
 		private class LocalUser : ILocalUser
 		{
 			public string userName { get { return ""; } }
-			public string id { get { return ""; } }
-			public bool isFriend { get { return false; } }
-			public UserState state { get { return UserState.Offline; } }
 			public Texture2D image { get { return null; } }
-			public IUserProfile[] friends { get { return new IUserProfile[0]; } }
 			public bool authenticated { get { return false; } }
-			public bool underage { get { return false; } }
 
 			public void Authenticate(Action<bool> callback)
 			{
 				Debug.Log("[Social] Authenticate: the sign-in service is not available");
 				if (callback != null) callback(false);
 			}
-
-			public void LoadFriends(Action<bool> callback) { if (callback != null) callback(false); }
 		}
 	}
 }

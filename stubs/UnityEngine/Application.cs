@@ -31,7 +31,6 @@ namespace UnityEngine
             get { return Folder(cachePath ?? Path.Combine(home, "cache")); }
             set { cachePath = value; }
         }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         static string Folder(string path) { Directory.CreateDirectory(path); return path; }
 
         // ---- scenes ----
@@ -64,7 +63,6 @@ namespace UnityEngine
             }
             if (!additive) PlayerLoop.DestroySceneObjects();
             loadedLevelName = name;
-            Time.LevelLoaded();
             PlayerLoop.Build(build);
         }
 
@@ -81,20 +79,12 @@ namespace UnityEngine
         {
             if (isQuitting) return;
             isQuitting = true;
-            SendToAll("OnApplicationQuit", null, false);
-            PlayerPrefs.Save();
-        }
-
-        // What the player calls when the app goes to the background (true) or comes back (false).
-        public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused, true); }
-
-        static void SendToAll(string message, object arg, bool hasArg)
-        {
             foreach (Component c in PlayerLoop.SceneComponents.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && !mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Call(mb, message, arg, hasArg);
+                if (mb != null && !mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Call(mb, "OnApplicationQuit");
             }
+            PlayerPrefs.Save();
         }
 
         internal static void Reset()
@@ -108,16 +98,10 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
+        IPhonePlayer = 8, Android = 11
     }
 
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+    public enum ThreadPriority { Low = 0, BelowNormal = 1 }
 
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
-    }
+    public enum SystemLanguage { Basque = 2, English = 10 }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Camera: projection maths between screen, viewport and world (orthographic or perspective);
 // Render draws nothing but clears its target texture to the background colour.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -11,8 +10,6 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0.02f);
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
@@ -36,26 +33,6 @@ namespace UnityEngine
         }
         public int pixelWidth { get { return (int)pixelRect.width; } }
         public int pixelHeight { get { return (int)pixelRect.height; } }
-
-        // The first enabled camera tagged MainCamera.
-        public static Camera main
-        {
-            get
-            {
-                foreach (Camera c in allCameras) if (c.CompareTag("MainCamera")) return c;
-                return null;
-            }
-        }
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Component c in PlayerLoop.SceneComponents)
-                    if (c is Camera && ((Camera)c).isActiveAndEnabled) list.Add((Camera)c);
-                return list.ToArray();
-            }
-        }
 
         // ---- projections (z = distance in front of the camera) ----
         public Vector3 ViewportToWorldPoint(Vector3 v)

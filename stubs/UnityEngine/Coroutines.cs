@@ -1,5 +1,4 @@
 // Stand-in for Unity's coroutine scheduler: steps each coroutine when what it yielded is satisfied.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -14,21 +13,19 @@ namespace UnityEngine
 
         internal static void Clear() { running.Clear(); }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine c = new Coroutine { owner = owner, routine = routine };
             running.Add(c);
             Advance(c);
             return c;
         }
 
-        internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> match)
+        internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in running.ToArray())
-                if (c.owner == (object)owner && match(c)) Finish(c, false);
+                if (c.owner == (object)owner) Finish(c, false);
         }
-
-        internal static void StopAll(MonoBehaviour owner) { Stop(owner, c => true); }
 
         // Runs the coroutine up to its next yield.
         static void Advance(Coroutine c)
@@ -48,7 +45,7 @@ namespace UnityEngine
             else if (y is WaitForFixedUpdate) c.wait = Wait.FixedUpdate;
             else if (y is WaitForEndOfFrame) c.wait = Wait.EndOfFrame;
             else if (y is Coroutine) c.wait = Wait.Coroutine;
-            else if (y is IEnumerator) { c.wait = Wait.Coroutine; c.waitOn = Start(c.owner, (IEnumerator)y, null); }
+            else if (y is IEnumerator) { c.wait = Wait.Coroutine; c.waitOn = Start(c.owner, (IEnumerator)y); }
             else if (y is AsyncOperation) c.wait = Wait.Async;
             else if (y is WWW) c.wait = Wait.Www;
             else c.wait = Wait.NextFrame;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug: log lines go to the console and to Debug.Messages; drawing calls do nothing.
+// Stand-in for UnityEngine.Debug: log lines go to the console and to Debug.Messages.
 using System;
 using System.Collections.Generic;
 
@@ -17,17 +17,8 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write("[Log] ", message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Write("[Warning] ", message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write("[Error] ", message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write("[Exception] ", exception); }
-
-        // Editor drawing: nothing to draw here.
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         bool selfActive = true;
         Transform ownTransform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -25,10 +24,8 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return ownTransform; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         // ---- active state ----
         public bool activeSelf { get { return selfActive; } }
@@ -56,7 +53,7 @@ namespace UnityEngine
             foreach (object a in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 RequireComponent req = (RequireComponent)a;
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type needed in new[] { req.m_Type0, req.m_Type1 })
                     if (needed != null && GetComponent(needed) == null) AddComponent(needed);
             }
             Component c = (Component)Activator.CreateInstance(type, true);
@@ -99,7 +96,6 @@ namespace UnityEngine
             CollectInChildren(type, includeInactive, list);
             return list.ToArray();
         }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
         void CollectInChildren(Type type, bool includeInactive, List<Component> list)
         {
@@ -110,46 +106,14 @@ namespace UnityEngine
                 child.gameObject.CollectInChildren(type, includeInactive, list);
         }
 
-        public Component GetComponentInParent(Type type)
-        {
-            Component[] all = GetComponentsInParent(type, false);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            List<Component> list = new List<Component>();
-            for (Transform t = ownTransform; t != null; t = t.parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.components)
-                    if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            }
-            return list.ToArray();
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Cast<T>(GetComponentsInParent(typeof(T), includeInactive)); }
 
         static T[] Cast<T>(Component[] found) { return Array.ConvertAll(found, c => (T)(object)c); }
 
         // Unity 4 shortcut properties.
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
 
         // ---- messages ----
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            Messages.Send(new[] { this }, methodName, value, options);
-        }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            List<GameObject> targets = new List<GameObject>();
-            for (Transform t = ownTransform; t != null; t = t.parent) targets.Add(t.gameObject);
-            Messages.Send(targets, methodName, value, options);
-        }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             List<GameObject> targets = new List<GameObject>();
@@ -164,37 +128,6 @@ namespace UnityEngine
         }
 
         // ---- finding ----
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-                foreach (GameObject root in PlayerLoop.SceneObjects)
-                {
-                    if (root.ownTransform.parent != null || root.name != parts[0]) continue;
-                    Transform t = parts.Length > 1 ? root.ownTransform.Find(parts[1]) : root.ownTransform;
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
-            foreach (GameObject go in PlayerLoop.SceneObjects)
-                if (go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in PlayerLoop.SceneObjects)
-                if (go.tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in PlayerLoop.SceneObjects)
-                if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
-        }
 
         internal override void MarkDestroyed()
         {

@@ -34,25 +34,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return Coroutines.Start(this, routine, null);
+            return Coroutines.Start(this, routine);
         }
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            System.Reflection.MethodInfo[] ms = Messages.Find(GetType(), methodName);
-            foreach (System.Reflection.MethodInfo m in ms)
-                if (typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-                {
-                    IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-                    Coroutine c = StartCoroutine(routine);
-                    if (c != null) c.methodName = methodName;
-                    return c;
-                }
-            Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-            return null;
-        }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-        public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
     }
 }

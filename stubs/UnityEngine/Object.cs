@@ -54,11 +54,6 @@ namespace UnityEngine
             if (!IsAlive(obj)) return;
             PlayerLoop.QueueDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsAlive(obj)) return;
-            PlayerLoop.DestroyNow(obj);
-        }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;

@@ -141,22 +141,9 @@ namespace UnityEngine
             {
                 float d;
                 if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.Raycast(ray, out d) || d > distance) continue;
-                hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d), normal = -ray.direction });
+                hits.Add(new RaycastHit { collider = c });
             }
             return hits.ToArray();
-        }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(new Ray(origin, direction), distance, layerMask);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            hitInfo = new RaycastHit();
-            bool found = false;
-            foreach (RaycastHit h in RaycastAll(ray, distance, layerMask))
-                if (!found || h.distance < hitInfo.distance) { hitInfo = h; found = true; }
-            return found;
         }
 
         internal static void Reset()

@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class PlayerLoop
     {
         // Real (unscaled) seconds per frame.
-        public static float FrameDelta = 1f / 60f;
+        const float FrameDelta = 1f / 60f;
         // When true, an exception thrown by script code is rethrown after being logged (Unity only logs it).
         public static bool RethrowExceptions;
 

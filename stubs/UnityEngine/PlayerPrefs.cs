@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: int/float/string settings kept in memory and in
+// Stand-in for UnityEngine.PlayerPrefs: int/string settings kept in memory and in
 // <persistentDataPath>/playerprefs.txt (one "type<TAB>key<TAB>value" line each), read at first use, written by Save.
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,6 @@ namespace UnityEngine
                     switch (parts[0])
                     {
                         case "i": values[key] = int.Parse(text, CultureInfo.InvariantCulture); break;
-                        case "f": values[key] = float.Parse(text, CultureInfo.InvariantCulture); break;
                         case "s": values[key] = text; break;
                     }
                 }
@@ -38,18 +37,12 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
         public static string GetString(string key, string defaultValue = "")
         {
@@ -59,16 +52,14 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values)
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
-                string text = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture)
-                    : Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+                string type = pair.Value is int ? "i" : "s";
+                string text = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(text)).Append('\n');
             }
             File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));

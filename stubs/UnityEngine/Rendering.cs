@@ -11,7 +11,6 @@ namespace UnityEngine
         [System.NonSerialized] bool ownMaterial;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; ownMaterial = false; } }
         // Like Unity, the first use gives this renderer its own copy of the shared material.
         public Material material
         {
@@ -28,14 +27,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-
-        public static Shader Find(string name)
-        {
-            Shader s;
-            if (!shaders.TryGetValue(name, out s)) shaders[name] = s = new Shader { name = name };
-            return s;
-        }
     }
 
     public class Material : Object
@@ -43,24 +34,18 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 
-        public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
+        public Material(Shader shader) { name = shader == null ? "" : shader.name; }
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             textures = new Dictionary<string, Texture>(source.textures);
             vectors = new Dictionary<string, Vector4>(source.vectors);
         }
 
-        public Shader shader { get; set; }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         public void SetTexture(string name, Texture value) { textures[name] = value; }
         public Texture GetTexture(string name) { Texture t; return textures.TryGetValue(name, out t) ? t : null; }
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public Vector4 GetVector(string name) { Vector4 v; return vectors.TryGetValue(name, out v) ? v : Vector4.zero; }
-        public void SetColor(string name, Color value) { vectors[name] = value; }
-        public Color GetColor(string name) { Vector4 v; return vectors.TryGetValue(name, out v) ? (Color)v : new Color(0, 0, 0, 0); }
     }
 }

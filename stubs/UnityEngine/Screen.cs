@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 960;
         public static int height { get; set; } = 640;
-        public static float dpi { get; set; } = 160f;
     }
 
     public static class SystemInfo

@@ -33,16 +33,6 @@ namespace UnityEngine
             Allocate(width, height);
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, w - 1);
-            y = Mathf.Clamp(y, 0, h - 1);
-            return pixels[y * w + x];
-        }
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = color;
-        }
         public Color[] GetPixels() { return Array.ConvertAll(pixels, p => (Color)p); }
         public void SetPixels(Color[] colors)
         {
@@ -50,7 +40,6 @@ namespace UnityEngine
             for (int i = 0; i < colors.Length; i++) pixels[i] = colors[i];
         }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         // Copies a rectangle of RenderTexture.active (nothing drawn: transparent if there is none) to (destX, destY).
         public void ReadPixels(Rect source, int destX, int destY)
@@ -141,14 +130,8 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
-            this.depth = depth;
-            this.format = format;
             Allocate(width, height);
         }
 

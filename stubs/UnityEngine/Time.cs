@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static double now, unscaledNow, realNow, fixedNow, levelLoadNow;
+        static double now, fixedNow;
         static float frameDelta, unscaledFrameDelta;
         static bool inFixedStep;
 
@@ -14,9 +14,7 @@ namespace UnityEngine
         // Inside FixedUpdate Unity reports the fixed step and the fixed clock.
         public static float time { get { return (float)(inFixedStep ? fixedNow : now); } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
-        public static float fixedTime { get { return (float)fixedNow; } }
         public static float unscaledDeltaTime { get { return unscaledFrameDelta; } }
-        public static float realtimeSinceStartup { get { return (float)realNow; } }
 
         internal static double timeExact { get { return inFixedStep ? fixedNow : now; } }
 
@@ -26,8 +24,6 @@ namespace UnityEngine
             unscaledFrameDelta = realDelta;
             frameDelta = realDelta * timeScale;
             now += frameDelta;
-            unscaledNow += realDelta;
-            realNow += realDelta;
         }
 
         // Runs one fixed step per fixedDeltaTime of game time that has passed.
@@ -39,11 +35,10 @@ namespace UnityEngine
             return true;
         }
         internal static void EndFixedStep() { inFixedStep = false; }
-        internal static void LevelLoaded() { levelLoadNow = now; }
 
         internal static void Reset()
         {
-            now = unscaledNow = realNow = fixedNow = levelLoadNow = 0;
+            now = fixedNow = 0;
             frameDelta = unscaledFrameDelta = 0f;
             frameCount = 0;
             inFixedStep = false;

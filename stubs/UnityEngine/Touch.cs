@@ -7,9 +7,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
 
         public Touch(int fingerId, Vector2 position, TouchPhase phase) : this()
@@ -17,7 +14,6 @@ namespace UnityEngine
             this.fingerId = fingerId;
             this.position = position;
             this.phase = phase;
-            tapCount = 1;
         }
     }
 }

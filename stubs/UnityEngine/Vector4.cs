@@ -9,10 +9,7 @@ namespace UnityEngine
         public float x, y, z, w;
 
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public Vector4(float x, float y, float z) : this(x, y, z, 0f) { }
-        public Vector4(float x, float y) : this(x, y, 0f, 0f) { }
 
-        public static Vector4 zero { get { return new Vector4(0, 0, 0, 0); } }
 
         public static bool operator ==(Vector4 a, Vector4 b)
         {

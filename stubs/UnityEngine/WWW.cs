@@ -11,7 +11,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             string path = null;
             Uri uri;
             if (url != null && url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) && Uri.TryCreate(url, UriKind.Absolute, out uri))
@@ -25,9 +24,7 @@ namespace UnityEngine
             isDone = true;
         }
 
-        public string url { get; private set; }
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get; private set; }
         public byte[] bytes { get { return data == null ? new byte[0] : (byte[])data.Clone(); } }
         public string text { get { return data == null ? "" : new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); } }

@@ -2,7 +2,6 @@
 // WaitForFixedUpdate and AsyncOperation.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -23,7 +22,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal Coroutines.Wait wait;
         internal object waitOn;
@@ -37,9 +35,6 @@ namespace UnityEngine
     {
         internal Action work;
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
 
         // Completes now, running the work (if any).
         internal void Complete()

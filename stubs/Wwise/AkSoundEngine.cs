@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum AKRESULT { AK_Success = 1, AK_Fail = 2 }
+public enum AKRESULT { AK_Success = 1 }
 
 public static class AkSoundEngine
 {
@@ -12,8 +12,6 @@ public static class AkSoundEngine
 	public static readonly Dictionary<string, string> States = new Dictionary<string, string>();
 	/// <summary>Every SetSwitch call in order: switch group, value and game object.</summary>
 	public static readonly List<(string Group, string Value, GameObject Target)> Switches = new List<(string Group, string Value, GameObject Target)>();
-	/// <summary>The game objects StopAll was called on, in order.</summary>
-	public static readonly List<GameObject> StoppedObjects = new List<GameObject>();
 
 	private static uint lastPlayingId;
 
@@ -39,17 +37,8 @@ public static class AkSoundEngine
 		return AKRESULT.AK_Success;
 	}
 
-	/// <summary>The last value set for a switch group on a game object, or null.</summary>
-	public static string GetSwitch(string switchGroup, GameObject gameObject)
-	{
-		for (int i = Switches.Count - 1; i >= 0; i--)
-			if (Switches[i].Group == switchGroup && Switches[i].Target == gameObject) return Switches[i].Value;
-		return null;
-	}
-
 	public static void StopAll(GameObject gameObject)
 	{
-		StoppedObjects.Add(gameObject);
 		Debug.Log("[Wwise] StopAll on " + (gameObject != null ? gameObject.name : "null"));
 	}
 
@@ -59,6 +48,5 @@ public static class AkSoundEngine
 		PostedEvents.Clear();
 		States.Clear();
 		Switches.Clear();
-		StoppedObjects.Clear();
 	}
 }

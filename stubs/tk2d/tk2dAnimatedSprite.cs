@@ -11,9 +11,6 @@ public class tk2dAnimatedSprite : tk2dSprite
     protected bool playing;
     protected float clipTime;
 
-    public bool Playing { get { return playing; } }
-    public bool IsPlaying() { return playing; }
-
     /// <summary>Plays the clip from its first frame.</summary>
     public void Play()
     {

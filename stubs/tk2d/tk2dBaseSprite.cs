@@ -38,11 +38,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
     public Color color { get { return _color; } set { _color = value; } }
     public Vector3 scale { get { return _scale; } set { _scale = value; } }
 
-    public void SetSprite(int newSpriteId)
-    {
-        spriteId = newSpriteId;
-    }
-
     /// <summary>Returns false (and logs) when the collection has no sprite of that name; the sprite is then unchanged.</summary>
     public bool SetSprite(string spriteName)
     {
@@ -54,12 +49,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
         }
         spriteId = id;
         return true;
-    }
-
-    public void SetSprite(tk2dSpriteCollectionData newCollection, int newSpriteId)
-    {
-        collection = newCollection;
-        spriteId = newSpriteId;
     }
 
     public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
@@ -89,10 +78,5 @@ public abstract class tk2dBaseSprite : MonoBehaviour
     {
         Vector2 s = UnscaledSize;
         return new Bounds(Vector3.zero, new Vector3(Mathf.Abs(s.x * _scale.x), Mathf.Abs(s.y * _scale.y), 0f));
-    }
-
-    public Bounds GetUntrimmedBounds()
-    {
-        return GetBounds();
     }
 }

@@ -4,11 +4,6 @@ using UnityEngine;
 [RequireComponent(typeof(Camera))]
 public class tk2dCamera : MonoBehaviour
 {
-    /// <summary>Used when the Screen reports no size.</summary>
-    public int nativeResolutionWidth = 1024;
-    public int nativeResolutionHeight = 768;
-    /// <summary>World units per screen pixel are 1 / zoomScale.</summary>
-    public float zoomScale = 1f;
     public bool viewportClippingEnabled = false;
     /// <summary>Clipping region (x, y, width, height) in world units relative to the camera.</summary>
     public Vector4 viewportRegion = new Vector4(0f, 0f, 100f, 100f);
@@ -25,20 +20,14 @@ public class tk2dCamera : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// The visible size in world units: the pixel size of the camera's target texture, else of the Screen
-    /// (else the native resolution), divided by zoomScale.
-    /// </summary>
+    /// <summary>The visible size in world units (one per pixel): the pixel size of the camera's target texture, else of the Screen.</summary>
     public Vector2 ScaledResolution
     {
         get
         {
             Camera cam = ScreenCamera;
             RenderTexture target = cam != null ? cam.targetTexture : null;
-            float w = target != null ? target.width : (Screen.width > 0 ? Screen.width : nativeResolutionWidth);
-            float h = target != null ? target.height : (Screen.height > 0 ? Screen.height : nativeResolutionHeight);
-            float z = zoomScale > 0f ? zoomScale : 1f;
-            return new Vector2(w / z, h / z);
+            return target != null ? new Vector2(target.width, target.height) : new Vector2(Screen.width, Screen.height);
         }
     }
 

@@ -29,8 +29,6 @@ public class tk2dSpriteCollectionData : MonoBehaviour
         return spriteDefinitions.Length - 1;
     }
 
-    public int Count { get { return spriteDefinitions.Length; } }
-
     /// <summary>The id of the named sprite, or -1 when the collection has no such sprite.</summary>
     public int GetSpriteIdByName(string name)
     {

@@ -7,7 +7,5 @@ public class tk2dSpriteDefinition
     /// <summary>Untrimmed source size (pixels, which are world units at scale 1). Default 1x1.</summary>
     public Vector2 size = Vector2.one;
 
-    public tk2dSpriteDefinition() { }
-    public tk2dSpriteDefinition(string name) { this.name = name; }
     public tk2dSpriteDefinition(string name, Vector2 size) { this.name = name; this.size = size; }
 }

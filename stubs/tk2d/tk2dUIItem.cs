@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class tk2dUIItem : MonoBehaviour
 {
-    public event Action OnDown;
     public event Action<tk2dUIItem> OnDownUIItem;
     public event Action OnRelease;
     public event Action<tk2dUIItem> OnReleaseUIItem;
@@ -14,7 +13,6 @@ public class tk2dUIItem : MonoBehaviour
     protected bool isPressed;
     protected tk2dUITouch touch;
 
-    public bool IsPressed { get { return isPressed; } }
     /// <summary>The touch that pressed this item (its position follows SimulateMove).</summary>
     public tk2dUITouch Touch { get { return touch; } }
 
@@ -51,7 +49,7 @@ public class tk2dUIItem : MonoBehaviour
         return true;
     }
 
-    /// <summary>A touch comes down on the item: it becomes the manager's PressedUIItem and raises OnDown. False if not touchable or already pressed.</summary>
+    /// <summary>A touch comes down on the item: it becomes the manager's PressedUIItem and raises OnDownUIItem. False if not touchable or already pressed.</summary>
     public bool SimulateDown(Vector2 screenPosition = default(Vector2))
     {
         if (isPressed || !IsTouchable)
@@ -59,13 +57,12 @@ public class tk2dUIItem : MonoBehaviour
             return false;
         }
         isPressed = true;
-        touch = new tk2dUITouch(0, screenPosition);
+        touch = new tk2dUITouch(screenPosition);
         tk2dUIManager manager = tk2dUIManager.Instance;
         if (manager != null)
         {
             manager.PressedUIItem = this;
         }
-        if (OnDown != null) { OnDown(); }
         if (OnDownUIItem != null) { OnDownUIItem(this); }
         return true;
     }

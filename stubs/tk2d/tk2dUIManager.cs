@@ -5,8 +5,6 @@ public class tk2dUIManager : MonoBehaviour
 {
     private static tk2dUIManager instance;
 
-    /// <summary>The camera whose touches reach UI items.</summary>
-    public Camera UICamera;
     /// <summary>Only items on these layers can be touched.</summary>
     public LayerMask raycastLayerMask = -1;
 

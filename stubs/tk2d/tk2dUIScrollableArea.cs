@@ -51,8 +51,6 @@ public class tk2dUIScrollableArea : MonoBehaviour
         }
     }
 
-    public bool IsSwipeScrollingInProgress { get { return isDragging; } }
-
     /// <summary>A touch starts dragging the area (ignored while the component is disabled).</summary>
     public void SimulateDragStart()
     {

@@ -3,12 +3,10 @@ using UnityEngine;
 
 public struct tk2dUITouch
 {
-    public int fingerId;
     public Vector2 position;
 
-    public tk2dUITouch(int fingerId, Vector2 position)
+    public tk2dUITouch(Vector2 position)
     {
-        this.fingerId = fingerId;
         this.position = position;
     }
 }
