@@ -17,7 +17,7 @@ namespace SmoothMoves
         protected readonly List<UserTriggerDelegate> userTriggerDelegates = new List<UserTriggerDelegate>();
 
         /// <summary>The clip states by name, like Unity's Animation: animation["Attack"].wrapMode.</summary>
-        public new BoneAnimationStateSet animation { get { return clips; } }
+        public BoneAnimationStateSet animation { get { return clips; } }
 
         /// <summary>Registers a clip of the given length (seconds) with its user triggers (time in seconds, tag).</summary>
         public BoneAnimationState AddClip(string clipName, float length, WrapMode wrapMode, params (float time, string tag)[] userTriggers)
