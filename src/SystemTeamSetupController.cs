@@ -2049,7 +2049,7 @@ public class SystemTeamSetupController : BaseSystem {
 	/// <summary>
 	/// Scans Tank, then Range, then Magic items. The first match fixes the returned class and
 	/// panel, and the class defaults to Tank when nothing matches. With show false every arrow is
-	/// hidden, nothing is counted, and the result is always false.
+	/// hidden, and the items are still counted.
 	/// </summary>
 	private bool ShowUnlockArrows(bool show, bool includeGemUnlocks, out HeroClass firstUnlockableHeroClass, out ItemPanelData firstUnlockableItem) {
 		List<UnlockItemData> unlockItems = new List<UnlockItemData>();
@@ -2067,7 +2067,7 @@ public class SystemTeamSetupController : BaseSystem {
 			if(show == false) {
 				unlock.hintArrow.SetActive(false);
 			}
-			else if(unlock.CanUnlock() || (includeGemUnlocks==true && unlock.CanUnlockWithGems())) {
+			if(unlock.CanUnlock() || (includeGemUnlocks==true && unlock.CanUnlockWithGems())) {
 
 				if(show == true) {
 					unlock.hintArrow.SetActive(true);

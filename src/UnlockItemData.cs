@@ -150,7 +150,7 @@ public class UnlockItemData : MonoBehaviour
                 MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out currentCount);
                 if(currentCount >= equipmentData.unlock[macGuffinId]) {
                     MainEngine.PlayerProgress.SpendMacGuffin(macGuffinId, equipmentData.unlock[macGuffinId]);
-                } else {
+                } else if (currentCount > 0) {
                     MainEngine.PlayerProgress.SpendMacGuffin(macGuffinId, currentCount);
                 }
             }

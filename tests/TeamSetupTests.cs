@@ -160,6 +160,33 @@ public class TeamSetupTests
 	}
 
 	[Fact]
+	public void AGemUnlockSpendsTheHeldMacGuffinsWhenTheMissingOneWasNeverFound()
+	{
+		SystemTeamSetupController c = Open(p => { TutorialDone(p); p.MacGuffins[300] = 2; });
+		Assert.False(MainEngine.PlayerProgress.MacGuffins.ContainsKey(201));
+
+		Panel(c, 1030).GetComponent<UnlockItemData>().buyUnlock.GetComponent<tk2dUIItem>().SimulateClick();
+		c.modalMissingMacGuffinDef.buttonUnlock.button.SimulateClick();
+
+		Assert.Contains(1030, MainEngine.PlayerProgress.UnlockedEquipment);
+		Assert.Equal(0, MainEngine.PlayerProgress.MacGuffins[300]);
+		Assert.Equal(35 - MainEngine.Prices.MacGuffins[1], MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium));
+	}
+
+	[Fact]
+	public void AReturningPlayerSeesTheFirstUnlockableItemOfAnotherHero()
+	{
+		SystemTeamSetupController c = Open(p => { TutorialDone(p); p.MacGuffins[102] = 1; p.UnlockedEquipment.Add(1012); });
+
+		ItemPanelData jerkin = Panel(c, 2012);
+		Assert.Equal(HeroClass.Range, c.selectedHeroClass);
+		float expected = (jerkin.listIndex * 112f + 28.8f) / (c.scrollList.ContentLength - c.scrollList.VisibleAreaLength);
+		Assert.True(expected > 0f);
+		Assert.Equal(expected, c.scrollList.Value, 4);
+		Assert.False(jerkin.GetComponent<UnlockItemData>().hintArrow.activeSelf);
+	}
+
+	[Fact]
 	public void UnlockIsRefusedWithoutMacGuffinsOrGems()
 	{
 		SystemTeamSetupController c = Open(p => { TutorialDone(p); p.MacGuffins[200] = 1; });
