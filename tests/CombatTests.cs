@@ -247,6 +247,35 @@ public class CombatTests
 	}
 
 	[Fact]
+	// The heroes keep the stats of their shipped gear (StartNewExpedition): the golden shield blocks 20 %, the basic
+	// quiver makes a critical hit 1.5 times a plain one.
+	public void HeroesInTheShippedGearBlockAndHitCriticallyHarderThanPlainly()
+	{
+		SystemBatSwarm calm = null;
+		LevelBuilder.Level level = Load(l =>
+		{
+			CharacterSaveState knight = MainEngine.PlayerProgress.TankState;
+			foreach (int uid in new[] { 1031, 1032, 1033 })
+				knight.activeEquipment[(int)MainEngine.Equipments.GetEquipement(uid).slotType] = MainEngine.Equipments.GetEquipement(uid);
+			MainEngine.PlayerProgress.StartNewExpedition("main");
+			Swarm(l, l.Tile(4, 3), 1);
+			calm = Swarm(l, l.Tile(7, 7), 1, 0f);
+		});
+		Assert.Equal(0.2f, level.Knight.UnitStats.BlockChance, 4);
+		Assert.Equal(1.5f, level.Archer.UnitStats.CriticalMultiplier, 4);
+		TestGame.StepUntil(() => Texts(level).Contains("CombatStatusFont:Blocked"), 900);
+
+		level.Archer.RequestLeaderState();
+		UnitStatsData bat = Stats(Bats(calm)[0]);
+		float full = bat.Health;
+		level.Tap(calm.transform.position);
+		TestGame.StepUntil(() => bat.Health < full, 120);
+		float plain = MainEngine.CombatRules.ComputeDamage(level.Archer.UnitStats.AttackPower, bat.Defense);
+		Assert.Equal(plain * 1.5f, full - bat.Health, 4);
+		Assert.Contains("CombatStatusFont:Critical!", Texts(level));
+	}
+
+	[Fact]
 	public void AHitOnACalmBatIsCriticalAndAngersItsWholeSwarmAtTheHitter()
 	{
 		SystemBatSwarm swarm = null;
@@ -345,20 +374,26 @@ public class CombatTests
 		Assert.All(hits, hit => Assert.Equal(10f, hit));
 	}
 
-	// The level with floating-text prefabs in the Fonts order, each named after its font.
+	// The level with floating-text prefabs.
 	static LevelBuilder.Level Load(Action<LevelBuilder.Level> build = null, string pack = "main", int index = 0)
 	{
 		return LevelBuilder.Load(l =>
 		{
-			FloatingTextData[] fonts = Enum.GetNames(typeof(Fonts)).Select(n =>
-			{
-				GameObject go = Resources.NewPrefab(n);
-				go.AddComponent<tk2dTextMesh>();
-				return go.AddComponent<FloatingTextData>();
-			}).ToArray();
-			LevelBuilder.Set(l.Root.GetComponentInChildren<GlobalFloatingText>(), "floatingTextPrefabs", fonts);
+			AddFonts(l);
 			if (build != null) build(l);
 		}, pack, index);
+	}
+
+	// Floating-text prefabs in the Fonts order, each named after its font.
+	public static void AddFonts(LevelBuilder.Level l)
+	{
+		FloatingTextData[] fonts = Enum.GetNames(typeof(Fonts)).Select(n =>
+		{
+			GameObject go = Resources.NewPrefab(n);
+			go.AddComponent<tk2dTextMesh>();
+			return go.AddComponent<FloatingTextData>();
+		}).ToArray();
+		LevelBuilder.Set(l.Root.GetComponentInChildren<GlobalFloatingText>(), "floatingTextPrefabs", fonts);
 	}
 
 	// A bat swarm of count bats at a position, as a level holds it: a trigger region with SystemBatSwarm and its bat
@@ -503,7 +538,7 @@ public class CombatTests
 	static IEnumerable<string> Reported() { return Social.ReportedProgress.Select(p => p.Id); }
 
 	// The floating texts showing, as "Font:text".
-	static List<string> Texts(LevelBuilder.Level level)
+	public static List<string> Texts(LevelBuilder.Level level)
 	{
 		return level.Root.GetComponentInChildren<GlobalFloatingText>().GetComponentsInChildren<FloatingTextData>()
 			.Select(t => t.name.Replace("(Clone)", "") + ":" + t.Text).ToList();

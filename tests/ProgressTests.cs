@@ -218,13 +218,13 @@ public class ProgressTests
 		CombatRules rules = MainEngine.CombatRules;
 		CharacterSaveState knight = MainEngine.PlayerProgress.TankState;
 
-		// Basic gear: sword attack 2, shield block 0.05, plate defense 2 + health 10, helm health 10 + defense 1.
-		Assert.Equal(new[] { 2f, 3f, 20f, 0.05f, 0f }, new[] { knight.attack, knight.defense, knight.maxHealth, knight.blockChance, knight.criticalFactor });
+		// Basic gear: sword attack 2, shield block 5, plate defense 2 + health 10, helm health 10 + defense 1.
+		Assert.Equal(new[] { 2f, 3f, 20f, 5f, 0f }, new[] { knight.attack, knight.defense, knight.maxHealth, knight.blockChance, knight.criticalFactor });
 		Assert.Equal(15, rules.ComputeEstimatedCharacterLevel(knight));
 
 		knight.activeEquipment[(int)EquipmentSlot.MainHand] = store.GetEquipement(1020);
 		knight.CalculateStats();
-		Assert.Equal(new[] { 6f, 0.1f }, new[] { knight.attack, knight.criticalFactor });
+		Assert.Equal(new[] { 6f, 20f }, new[] { knight.attack, knight.criticalFactor });
 		Assert.Equal(20, rules.ComputeEstimatedCharacterLevel(knight));
 		Assert.True(store.IsEquipped(1020));
 		Assert.False(store.IsEquipped(1000));

@@ -17,8 +17,10 @@ public class TeamSetupTests
 	{
 		SystemTeamSetupController c = Open();
 		Assert.True(c.animationTank.gameObject.activeSelf);
+		Assert.Equal("+5", c.offHandSlotValue.text);
 
 		c.buttonRange.SimulateClick();
+		Assert.Equal("+15", c.offHandSlotValue.text);
 		Assert.Equal(HeroClass.Range, c.selectedHeroClass);
 		Assert.True(c.animationRange.gameObject.activeSelf && !c.animationTank.gameObject.activeSelf && !c.animationMagic.gameObject.activeSelf);
 		Assert.True(c.archerNameText.renderer.enabled && !c.knightNameText.renderer.enabled && !c.wizardNameText.renderer.enabled);

@@ -153,6 +153,7 @@ public class TrapTests
 		PickableData key = null;
 		LevelBuilder.Level level = Load(l =>
 		{
+			CombatTests.AddFonts(l);
 			locked = Door(l, l.Tile(6, 8), DoorType.Locked);
 			unlocked = Door(l, l.Tile(1, 9), DoorType.Unlocked);
 			key = Pickable(l.Child("Key", l.Tile(1, 5))).GetComponent<PickableData>();
@@ -161,11 +162,13 @@ public class TrapTests
 		WalkTo(level, locked.transform.position, () => Near(level.Knight, locked.transform.position));
 		Assert.False(locked.IsOpen);
 		Assert.Contains(AkSoundEngine.PostedEvents, e => e.Name == "Play_Door" && e.Target == locked.gameObject);
+		Assert.Contains("TitleFont:Locked", CombatTests.Texts(level));
 
 		WalkTo(level, key.transform.position, () => key == null);
 		Assert.Equal(1, level.Stats.KeyCount);
 		Assert.Equal(1, level.Stats.GetValue(GameplayEventInt.KeyCollected));
 		WalkTo(level, locked.transform.position, () => locked.IsOpen);
+		Assert.Contains("TitleFont:The door opens", CombatTests.Texts(level));
 		Assert.Equal(Id("open"), locked.GetComponent<tk2dSprite>().spriteId);
 		Assert.Equal(0, level.Stats.KeyCount);
 		WalkTo(level, unlocked.transform.position, () => unlocked.IsOpen);
