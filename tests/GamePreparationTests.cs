@@ -271,7 +271,7 @@ public class GamePreparationTests
 	static int Gems() { return MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium); }
 
 	// The scene root with the scene and the controller, the UI camera, and a widget of its type for each field.
-	static void BuildScene()
+	public static void BuildScene()
 	{
 		GameObject root = new GameObject("GamePreparation");
 		root.AddComponent<GamePreparationScene>();

@@ -183,9 +183,8 @@ public class ProgressTests
 		Assert.Equal(5f, progress.TankState.currentHealth);
 		Assert.Equal(1, progress.CompletionState.expeditionCounter);
 
-		// The level scene reports in when it starts, behind the loading screen (whose progress widget it hides).
+		// The level scene reports in when it starts, behind the loading screen.
 		expedition.currentLevelIndex = 2;
-		MainEngine.LoadingScene.progressRoot = new GameObject("Progress");
 		new GameObject("Caves-medium-1").AddComponent<GameScene>();
 		PlayerLoop.Step();
 		Dictionary<string, string> stats = progress.GetEndExpeditionStats(true);

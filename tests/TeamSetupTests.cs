@@ -400,7 +400,7 @@ public class TeamSetupTests
 		item.SimulateRelease();
 	}
 
-	static void BuildScene()
+	public static void BuildScene()
 	{
 		tk2dSpriteCollectionData icons = tk2dSpriteCollectionData.Create("Icons", MainEngine.Equipments.GetAllEquipment().Select(e => e.iconSpriteName)
 			.Concat(new[] { 100, 101, 102, 200, 201, 202, 300, 301, 302 }.Select(id => MainEngine.MacGuffins.GetMacGuffin(id).iconSpriteName)).ToArray());
