@@ -103,8 +103,16 @@ public class MainEngine
 		soundsEnabled = true;
 		everyplayEnabled = true;
 		
-		// Stored as 1 or 0 by SetEveryplayEnabled, and any nonzero value reads as enabled. With no
-		// key the option stays on.
+		// Stored as 1 or 0 by SetMusicEnabled, SetSoundEnabled and SetEveryplayEnabled, and any
+		// nonzero value reads as enabled. With no key the option stays on. Init posts the mute events.
+		if(PlayerPrefs.HasKey( "music" ))
+		{
+			musicEnabled = PlayerPrefs.GetInt( "music" ) != 0;
+		}
+		if(PlayerPrefs.HasKey( "sfx" ))
+		{
+			soundsEnabled = PlayerPrefs.GetInt( "sfx" ) != 0;
+		}
 		if(PlayerPrefs.HasKey( "everyplay" ))
 		{
 			everyplayEnabled = PlayerPrefs.GetInt( "everyplay" ) != 0;
@@ -496,6 +504,14 @@ public class MainEngine
 		if(engineComponent == null)
 		{
 			Debug.LogError( "Engine prefab is missing it's component. DOOMED!" );
+		}
+		if(!musicEnabled)
+		{
+			AkSoundEngine.PostEvent( "Mute_Music", engineComponent.gameObject );
+		}
+		if(!soundsEnabled)
+		{
+			AkSoundEngine.PostEvent( "Mute_SFX", engineComponent.gameObject );
 		}
 
 		Application.targetFrameRate = engineComponent.targetFrameRate;

@@ -409,9 +409,9 @@ public class PlayerProgress
 	/// </summary>
 	public Dictionary<string, string> GetEndExpeditionStats(bool abandoned = false)
 	{
-		// Needs GameScene.Instance with scene data. The level index is reported 1-based.
+		// The level index is reported 1-based.
 		Dictionary<string, string> logInfo = new Dictionary<string, string>();
-		logInfo.Add("Level Name", GameScene.Instance.SceneData.SceneName);
+		logInfo.Add("Level Name", MainEngine.GameSceneData.SceneName);
 		logInfo.Add("Gold Collected", expeditionState.goldCollected.ToString());
 		logInfo.Add("Gem Collected", expeditionState.gemCollected.ToString());
 		logInfo.Add("Monsters Killed", expeditionState.monstersKilled.ToString());

@@ -44,7 +44,7 @@ public class GameInterfaceTests
 	// options and store modal scenes that GameScene loads.
 	public static Hud AddHud(LevelBuilder.Level level)
 	{
-		Application.RegisterScene(ModalLoader.GetSceneNameFor(ModalId.Options), () => LoadedModal(ModalId.Options).gameObject.AddComponent<SystemOptionsModalController>());
+		Application.RegisterScene(ModalLoader.GetSceneNameFor(ModalId.Options), SceneFlowTests.BuildOptionsModal);
 		Application.RegisterScene(ModalLoader.GetSceneNameFor(ModalId.Store), () => LoadedModal(ModalId.Store));
 		level.UICamera.gameObject.AddComponent<tk2dUIManager>();
 

@@ -238,6 +238,50 @@ public class GamePreparationTests
 		Assert.False(MainEngine.PlayerProgress.CompletionState.isLevelPrepTutoHealCompleted);
 	}
 
+	[Fact]
+	public void HelpOpensFromTheOptionsAndItsBackKeyReturnsHere()
+	{
+		SystemGamePreparationController c = Open(TutorialsDone);
+		ModalData options = GamePreparationScene.Instance.OptionsModal;
+		c.optionsButton.SimulateClick();
+		Assert.True(options.GetComponent<SystemOptionsModalController>().helpButton.SimulateClick());
+		Assert.False(options.IsOpen);
+		TestGame.StepUntil(() => MainEngine.HelpSceneData.IsActive);
+		Assert.Equal(LoadingState.Loaded, MainEngine.GamePreparationSceneData.LoadingState);
+
+		Input.PressKey(KeyCode.Escape);
+		PlayerLoop.Step();
+		Assert.True(MainEngine.GamePreparationSceneData.IsActive);
+		Assert.Equal(LoadingState.Unloaded, MainEngine.HelpSceneData.LoadingState);
+		Assert.Equal(1, SceneFlowTests.Posted("Play_Back"));
+	}
+
+	[Fact]
+	public void AbandoningAsksFirstThenEndsTheExpeditionSavesAndGoesToTeamSetup()
+	{
+		SystemGamePreparationController c = Open(TutorialsDone);
+		Application.RegisterScene(TeamSetupSceneData.LoadSceneName, TeamSetupTests.BuildScene);
+		SystemOptionsModalController options = GamePreparationScene.Instance.OptionsModal.GetComponent<SystemOptionsModalController>();
+		c.optionsButton.SimulateClick();
+		Assert.True(options.abandonButton.SimulateClick());
+		Assert.True(options.confirmationPanel.activeSelf);
+		Assert.True(options.cancelButton.SimulateClick());
+		Assert.False(options.confirmationPanel.activeSelf);
+		Assert.True(GamePreparationScene.Instance.OptionsModal.IsOpen);
+		Assert.DoesNotContain(FlurryAndroid.LoggedEvents, e => e.Name == AnalyticsEvents.AbandonExpedition);
+
+		options.abandonButton.SimulateClick();
+		Assert.True(options.confirmAbandonButton.SimulateClick());
+		Assert.Contains(FlurryAndroid.LoggedEvents, e => e.Name == AnalyticsEvents.AbandonExpedition);
+		Assert.Equal("True", FlurryAndroid.LoggedEvents.Last(e => e.Name == AnalyticsEvents.EndOfExpedition).Parameters["Abandoned?"]);
+		PlayerProgress saved = new PlayerProgress();
+		Assert.True(saved.Load());
+		Assert.False(saved.ExpeditionState.HasStartedExpedition);
+		Assert.True(MainEngine.LoadingScene.gameObject.activeSelf);
+		TestGame.StepUntil(() => MainEngine.TeamSetupSceneData.IsActive);
+		Assert.Equal(LoadingState.Unloaded, MainEngine.GamePreparationSceneData.LoadingState);
+	}
+
 	// ---- builders ----
 
 	// Boots with the loading screen and modal scenes (SceneFlowTests), starts an expedition on level 2 of "main",

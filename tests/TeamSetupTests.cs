@@ -364,6 +364,19 @@ public class TeamSetupTests
 		Assert.False(MainEngine.TeamSetupSceneData.IsActive);
 	}
 
+	[Fact]
+	public void CreditsOpenFromTheOptionsAndLeaveTeamSetupLoaded()
+	{
+		SystemTeamSetupController c = Open(p => TutorialDone(p));
+		ModalData options = TeamSetupScene.Instance.OptionsModal;
+		c.buttonOptions.SimulateClick();
+		Assert.True(options.GetComponent<SystemOptionsModalController>().creditsButton.SimulateClick());
+		Assert.False(options.IsOpen);
+		TestGame.StepUntil(() => MainEngine.CreditsSceneData.IsActive);
+		Assert.Equal(LoadingState.Loaded, MainEngine.TeamSetupSceneData.LoadingState);
+		Assert.Same(MainEngine.TeamSetupSceneData, MainEngine.PreviousActiveScene);
+	}
+
 	// ---- builders ----
 
 	// Boots a fresh install with the loading screen and modal scenes (SceneFlowTests), lets the test adjust the
@@ -400,7 +413,7 @@ public class TeamSetupTests
 		item.SimulateRelease();
 	}
 
-	static void BuildScene()
+	internal static void BuildScene()
 	{
 		tk2dSpriteCollectionData icons = tk2dSpriteCollectionData.Create("Icons", MainEngine.Equipments.GetAllEquipment().Select(e => e.iconSpriteName)
 			.Concat(new[] { 100, 101, 102, 200, 201, 202, 300, 301, 302 }.Select(id => MainEngine.MacGuffins.GetMacGuffin(id).iconSpriteName)).ToArray());
