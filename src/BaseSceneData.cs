@@ -200,8 +200,12 @@ public abstract class BaseSceneData
         yield return null;
 
         // From here on, SetSceneActive fires callbacks. A SetSceneActive(true) made during loading
-        // only records the flag, and repeating the same value later does nothing.
+        // only records the flag, so the scene is activated here.
         loadingState = LoadingState.Loaded;
+        if (isSceneActive)
+        {
+            OnSceneActivated();
+        }
     }
 
     protected void EnableGameObjects()

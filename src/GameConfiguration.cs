@@ -162,8 +162,10 @@ public class GameConfiguration
 		if(resourceVersion > activeVersion)
 		{
 			Debug.Log( "New bundled configuration detected" );
-			CopyResourceToPath( ConfigurationVersionFilename, ActiveConfigurationVersionFilePath );
-			CopyResourceToPath( ConfigurationFilename, ActiveConfigurationFilePath );
+			if(CopyResourceToPath( ConfigurationFilename, ActiveConfigurationFilePath ))
+			{
+				CopyResourceToPath( ConfigurationVersionFilename, ActiveConfigurationVersionFilePath );
+			}
 		}
 	}
 
@@ -198,7 +200,7 @@ public class GameConfiguration
 		int activeVersion = ReadActiveConfigurationVersion();
 		Debug.Log( "Server version: " + serverVersion );
 		Debug.Log( "Active version: " + activeVersion );
-		this.Version = Mathf.Max( serverVersion, activeVersion );
+		this.Version = activeVersion;
 		if(serverVersion > activeVersion)
 		{
 			Debug.Log( "New server configuration detected" );
@@ -221,8 +223,11 @@ public class GameConfiguration
 				yield break;
 			}
 
-			CopyContentToPath( versionDownload.bytes, ActiveConfigurationVersionFilePath );
-			CopyContentToPath( configDownload.bytes, ActiveConfigurationFilePath );
+			if(CopyContentToPath( configDownload.bytes, ActiveConfigurationFilePath )
+				&& CopyContentToPath( versionDownload.bytes, ActiveConfigurationVersionFilePath ))
+			{
+				this.Version = serverVersion;
+			}
 		}
 		else
 		{
@@ -249,6 +254,7 @@ public class GameConfiguration
 
 	protected string ReadEncryptedContent( string filename )
 	{
+		FileStream fileStream = null;
 		try
 		{
 			var desCrypto = new DESCryptoServiceProvider();
@@ -256,7 +262,7 @@ public class GameConfiguration
 			desCrypto.IV = Encoding.ASCII.GetBytes( CryptoKey );
 
 			var decryptor = desCrypto.CreateDecryptor();
-			var fileStream = new FileStream( filename, FileMode.Open, FileAccess.Read );
+			fileStream = new FileStream( filename, FileMode.Open, FileAccess.Read );
 			var cryptStream = new CryptoStream( fileStream, decryptor, CryptoStreamMode.Read );
 			var zlibStream = new ZlibStream( cryptStream, Ionic.Zlib.CompressionMode.Decompress );
 			var binaryReader = new BinaryReader( zlibStream, Encoding.UTF8 );
@@ -267,6 +273,10 @@ public class GameConfiguration
 		}
 		catch(Exception ex)
 		{
+			if(fileStream != null)
+			{
+				fileStream.Close();
+			}
 			Debug.Log( "Error decrypting configuration " + ex.ToString() );
 			return null;
 		}
@@ -330,9 +340,10 @@ public class GameConfiguration
 		try
 		{
 			byte[] bytes = resourceAsset.bytes;
-			FileStream fileStream = new FileStream( filePath, FileMode.Create, FileAccess.Write );
-			fileStream.Write( bytes, 0, bytes.Length );
-			fileStream.Close();
+			using(FileStream fileStream = new FileStream( filePath, FileMode.Create, FileAccess.Write ))
+			{
+				fileStream.Write( bytes, 0, bytes.Length );
+			}
 
 			return true;
 		}
@@ -347,9 +358,10 @@ public class GameConfiguration
 	{
 		try
 		{
-			FileStream fileStream = new FileStream( filePath, FileMode.Create, FileAccess.Write );
-			fileStream.Write( content, 0, content.Length );
-			fileStream.Close();
+			using(FileStream fileStream = new FileStream( filePath, FileMode.Create, FileAccess.Write ))
+			{
+				fileStream.Write( content, 0, content.Length );
+			}
 			return true;
 		}
 		catch

@@ -85,7 +85,7 @@ public class GlobalFlurryManager : MonoBehaviour
 	
 	public static void endTimedEvent( string eventName )
 	{
-		FlurryAndroid.logEvent(eventName);
+		FlurryAndroid.endTimedEvent(eventName);
 	}
 	
 	public static void endTimedEvent( string eventName, Dictionary<string,string> parameters )

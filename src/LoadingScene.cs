@@ -135,7 +135,6 @@ public class LoadingScene : BaseScene
 					PlayHavenManager.instance.OnErrorMetadataRequest -= OnAdError;
 					
 					isPlayHavenShowingAd = false;
-					return;
 				}
 				else
 				{
@@ -145,7 +144,10 @@ public class LoadingScene : BaseScene
 			
 			// Counts shown Chartboost ads and started PlayHaven requests; this drives the interval
 			// choice above.
-			MainEngine.Services.TotalAdsDisplayed++;
+			if (!showPlayHaven || adRequestId != 0)
+			{
+				MainEngine.Services.TotalAdsDisplayed++;
+			}
 		}
 		
 		if(showRating)

@@ -34,6 +34,14 @@ public class LoseModalControls
     public List<ItemImageData>              allUnlockables;
 
     /// <summary>
+    /// Where the templates stand before the first sync moves them; each sync centres from here.
+    /// </summary>
+    [System.NonSerialized]
+    public Vector3                  firstCollectedMacGuffinPosition;
+    [System.NonSerialized]
+    public Vector3                  firstUnlockableItemPosition;
+
+    /// <summary>
     /// These counts are runtime-only and start at 0 after load.
     /// </summary>
     [System.NonSerialized]

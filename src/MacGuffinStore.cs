@@ -68,7 +68,8 @@ public class MacGuffinStore
 
 	public List<MacGuffinDescription> GetMacGuffinsInTier( int tier )
 	{
-		return macGuffinsByTier[tier];
+		List<MacGuffinDescription> macGuffinsInTier;
+		return macGuffinsByTier.TryGetValue( tier, out macGuffinsInTier ) ? macGuffinsInTier : new List<MacGuffinDescription>();
 	}
 
 	public MacGuffinDescription GetRandomMacGuffinFromTier( int tier )

@@ -31,7 +31,7 @@ public class RandomPrizeGeneratorData : MonoBehaviour
 		// Each tier draws its own Random.value: first consumable, then hard currency, and
 		// otherwise soft currency.
 		if (prizeSettings.consumableDropRate > Random.value && possibleConsumablePrizes.Count > 0) {
-			PrizeType prizeType = possibleConsumablePrizes[(int)(Random.value * possibleConsumablePrizes.Count)];
+			PrizeType prizeType = possibleConsumablePrizes[Random.Range(0, possibleConsumablePrizes.Count)];
 			currentPrize.quantity = 1;
 			currentPrize.type = prizeType;
        	}

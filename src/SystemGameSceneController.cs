@@ -269,12 +269,14 @@ public class SystemGameSceneController : BaseSystem
 		loseModal.collectedMacGuffinCount = 0;
 		loseModal.allCollectedMacGuffin = new List<MacGuffinDescriptionData>();
 		loseModal.allCollectedMacGuffin.Add(loseModal.firstCollectedMacGuffin);
+		loseModal.firstCollectedMacGuffinPosition = loseModal.firstCollectedMacGuffin.LocalTransform.position;
 		loseModal.endGameButton.OnClick += this.OnEndGameButtonClicked;
 		loseModal.leaderboardsButton.gameObject.SetActive(false);
 
 		loseModal.unlockableItemsCount = 0;
 		loseModal.allUnlockables = new List<ItemImageData>();
 		loseModal.allUnlockables.Add(loseModal.firstUnlockableItem);
+		loseModal.firstUnlockableItemPosition = loseModal.firstUnlockableItem.LocalTransform.position;
 
 		if (MainEngine.CanRecordVideo())
 		{
@@ -810,8 +812,8 @@ public class SystemGameSceneController : BaseSystem
 		List<MacGuffinDescriptionData> allCollectedMacGuffins = loseModal.allCollectedMacGuffin;
 		
 		// The template is also slot 0 of allCollectedMacGuffin, so it is repositioned by the loop
-		// below.
-		Vector3 macGuffinPos = loseModal.firstCollectedMacGuffin.LocalTransform.position;
+		// below; the row is centred from where it stood before the first sync.
+		Vector3 macGuffinPos = loseModal.firstCollectedMacGuffinPosition;
 		
 		// Stacks are centred by the number of distinct ids. With 3 distinct ids and
 		// collectedMacGuffinOffset 10, the row spans (3 - 1) * 1.2 * 10 = 24 and starts 12 left of
@@ -912,7 +914,7 @@ public class SystemGameSceneController : BaseSystem
 		loseModal.unlockableItemsCount = maxNum;
 		List<ItemImageData> allItemImageData = loseModal.allUnlockables;
 
-		Vector3 unlockablePos = loseModal.firstUnlockableItem.LocalTransform.position;
+		Vector3 unlockablePos = loseModal.firstUnlockableItemPosition;
 		// Same centring as the stacks, without the 1.2 factor. With 4 items and offset 10, the
 		// span is 30 and the start shifts 15 left.
 		float unlockableWidth = (maxNum == 0) ? 0 : ((maxNum - 1) * loseModal.collectedMacGuffinOffset);

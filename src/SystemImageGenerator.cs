@@ -64,6 +64,7 @@ public class SystemImageGenerator : MonoBehaviour
             byte[] bytes = screenShot.EncodeToPNG();
             string filename = ScreenShotName(showWidth, showHeight);
             System.IO.File.WriteAllBytes(filename, bytes);
+            Destroy(screenShot);
             Debug.Log(string.Format("Took screenshot to: {0}", filename));
             takeHiResShot = false;
         }

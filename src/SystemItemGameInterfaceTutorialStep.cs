@@ -25,6 +25,13 @@ public class SystemItemGameInterfaceTutorialStep : BaseSystem
         itemSelectionControls.OnSelectionAccepted += OnSelectionAccepted;
     }
 
+    // Called to unregister from events.
+    protected override void UnregisterDataEvents()
+    {
+        itemSelectionControls.OnSelectionAccepted -= OnSelectionAccepted;
+        base.UnregisterDataEvents();
+    }
+
     // Called when an item has been selected
     private void OnSelectionAccepted(ItemSelectionOption selectedOption)
     {

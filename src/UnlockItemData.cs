@@ -108,6 +108,11 @@ public class UnlockItemData : MonoBehaviour
             }
             index++;
         }
+
+        // Slots the previous equipment used beyond this one's requirements are hidden, as in Awake.
+        for (; index < macGuffins.Length; ++index) {
+            macGuffins[index].gameObject.Hide();
+        }
     }
 
     public bool CanUnlock() {

@@ -557,6 +557,30 @@ public class GameInterfaceTests
 	}
 
 	[Fact]
+	public void TheLoseSummaryStaysCentredWhenTheSceneIsShownAgain()
+	{
+		LevelBuilder.Level level = Load(out Hud hud);
+		MainEngine.PlayerProgress.CompletionState.expeditionCounter = 1;
+		MainEngine.PlayerProgress.ExpeditionState.macGuffinsCollected.Clear();
+		MainEngine.PlayerProgress.CollectedMacGuffin(100);
+		MainEngine.PlayerProgress.CollectedMacGuffin(200);
+		float start = hud.Lose.firstCollectedMacGuffin.transform.position.x;
+		level.State.LevelState = LevelState.LevelFailed;
+		PlayerLoop.StepSeconds(3f);
+		Func<float[]> positions = () => hud.Lose.allCollectedMacGuffin.Select(m => m.transform.position.x)
+			.Concat(hud.Lose.allUnlockables.Select(u => u.transform.position.x)).ToArray();
+		float[] shown = positions();
+		// Two stacks 1.2 × 40 apart, centred on the template's place; the gear row is centred too.
+		Assert.Equal(start - 24f, shown[0], 3);
+		Assert.True(hud.Lose.unlockableItemsCount > 1);
+
+		// The scene shown again (after help, say) syncs the summary once more, in the same places.
+		MainEngine.GameSceneData.SetSceneActive(false);
+		MainEngine.GameSceneData.SetSceneActive(true);
+		Assert.Equal(shown, positions());
+	}
+
+	[Fact]
 	public void DoubleCoinsDoublesTheDepositAndTheSummary()
 	{
 		LevelBuilder.Level level = Load(out Hud hud);

@@ -269,6 +269,7 @@ public class TrapTests
 		TutorialManagerData manager = null;
 		GameInterfaceTests.Hud hud = null;
 		GameObject[] hints = new GameObject[8];
+		GameObject itemStep = null;
 		LevelBuilder.Level level = Load(l =>
 		{
 			hud = GameInterfaceTests.AddHud(l);
@@ -292,7 +293,7 @@ public class TrapTests
 			Step(secret.gameObject, "secret", hints[5]);
 			SystemSecretStateTutorial secretHints = secret.gameObject.AddComponent<SystemSecretStateTutorial>();
 			secretHints.enableOnOpen = secretHints.disableOnOpen = new GameObject[0];
-			GameObject itemStep = l.Child("ItemStep", Vector2.zero);
+			itemStep = l.Child("ItemStep", Vector2.zero);
 			TutorialData potionStep = Step(itemStep, "potion", null);
 			potionStep.enableOnUpdate = new[] { hints[7] };
 			potionStep.disableOnUpdate = new[] { hints[6] };
@@ -314,6 +315,13 @@ public class TrapTests
 
 		hud.Items.buttonOptionB.SimulateClick();
 		Assert.True(hints[7].activeSelf && !hints[6].activeSelf);
+		// A step that is gone no longer answers a potion.
+		UnityEngine.Object.Destroy(itemStep);
+		PlayerLoop.Step();
+		hints[7].SetActive(false);
+		MainEngine.PlayerProgress.InventoryState.healingPotionCount = 1;
+		hud.Items.buttonOptionB.SimulateClick();
+		Assert.False(hints[7].activeSelf);
 		WalkTo(level, level.Tile(1, 1), () => Social.ReportedProgress.Any(p => p.Id == AchievementHelper.TutorialSecret.Id));
 	}
 
