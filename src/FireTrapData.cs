@@ -56,7 +56,7 @@ public class FireTrapData : MonoBehaviour
     }
 
     /// <summary>
-    /// Flames come back only while the trap is armed and powered; a disarm does not stop this loop.
+    /// Flames come back only while the trap is armed and powered; a disarm or power-off stops this loop.
     /// </summary>
     protected void SetBurning(bool burning)
     {

@@ -107,9 +107,12 @@ public class ServiceTrap : BaseComponent
         {
             // Saved flags are replayed through the setters so visuals, damage and sound match
             // them, arm first. A trap that starts disarmed also raises OnTrapDisarmed and logs
-            // TrapDisarmed here.
+            // TrapDisarmed here. An armed and powered trap is fully started by the arm setter alone.
             SetArmState(trapState.isArmed);
-            SetPoweredState(trapState.isPowered);
+            if (!trapState.isArmed || !trapState.isPowered)
+            {
+                SetPoweredState(trapState.isPowered);
+            }
         }
     }
 
@@ -184,7 +187,7 @@ public class ServiceTrap : BaseComponent
                     trapSprite.Play();
                 }
 
-                if (trapState.inEffectRange)
+                if (trapState == null || trapState.inEffectRange)
                 {
                     if (activationEffects != null && activationEffects.Length > 0)
                     {
@@ -210,7 +213,6 @@ public class ServiceTrap : BaseComponent
 
                 if (projectileTrapData != null)
                 {
-                    // Only arming starts the projectile sequence. Powering on does not.
                     projectileTrapData.StartSequence();
                 }
 
@@ -273,6 +275,16 @@ public class ServiceTrap : BaseComponent
             {
                 spinningTrapData.StopSequence();
             }
+
+            if (fireTrapData != null)
+            {
+                fireTrapData.StopSequence();
+            }
+
+            if (projectileTrapData != null)
+            {
+                projectileTrapData.StopSequence();
+            }
             
             if (audioData != null)
             {
@@ -316,7 +328,7 @@ public class ServiceTrap : BaseComponent
 
             if (trapState == null || trapState.isArmed)
             {
-                if (trapState.inEffectRange)
+                if (trapState == null || trapState.inEffectRange)
                 {
                     if (activationEffects != null && activationEffects.Length > 0)
                     {
@@ -338,6 +350,11 @@ public class ServiceTrap : BaseComponent
                 if (trapSprite != null)
                 {
                     trapSprite.Play();
+                }
+
+                if (projectileTrapData != null)
+                {
+                    projectileTrapData.StartSequence();
                 }
 
                 if (sawbladeTrackTrapData != null)

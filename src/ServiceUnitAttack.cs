@@ -376,7 +376,7 @@ public class ServiceUnitAttack : BaseComponent
 	/// </summary>
 	protected void AttackMelee(AttackableData attackable)
 	{
-        // A direct hit is applied when no projectile was launched.
+        // A direct hit is applied when ThrowProjectile neither launched a projectile nor hit directly.
         if (!this.ThrowProjectile(attackable))
         {
             Vector2 direction = (attackable.AttackTargetTransform.GetPosition2D() - AttackData.AttackStartTransform.GetPosition2D()).normalized;
@@ -436,14 +436,14 @@ public class ServiceUnitAttack : BaseComponent
         Vector2 targetDiff = attackable.AttackTargetTransform.GetPosition2D() - arrowTransform.GetPosition2D();
         float targetDistance = targetDiff.magnitude;
         // Monster attacks within 80 units of the spawn point hit directly instead of spawning a
-        // projectile.
+        // projectile. That hit counts as thrown, so a melee attack does not hit again.
         if (targetDistance < 80 && AttackData.AttackFaction == AttackFaction.Monsters)
         {
             Vector2 direction = (attackable.AttackTargetTransform.GetPosition2D() - AttackData.AttackStartTransform.GetPosition2D()).normalized;
             AttackDescription attackDescription = new AttackDescription(direction, AttackPower, unitAttack.AttackFaction, this.gameObject);
             attackDescription.CanBeBlocked = true;
             attackable.AddAttack(attackDescription);
-            return false;
+            return true;
         }
         else
         {
@@ -521,7 +521,10 @@ public class ServiceUnitAttack : BaseComponent
 		audioData = this.GetComponent<AdventurerAudioData>();
 		monsterAudioData = this.GetComponent<MonsterAudioData>();
         // Registering the trigger here ties ranged projectiles to the attack animation's events.
-        animationData.UnitBoneAnimation.RegisterUserTriggerDelegate(OnAnimationTrigger);
+        if (animationData != null)
+        {
+            animationData.UnitBoneAnimation.RegisterUserTriggerDelegate(OnAnimationTrigger);
+        }
 
 
         lastAttackTime = 0;

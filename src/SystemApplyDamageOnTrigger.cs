@@ -92,10 +92,15 @@ public class SystemApplyDamageOnTrigger : BaseSystem
         }
 
         AttackableData attackable = other.GetComponent<AttackableData>();
-        // Stay only arms the timer; Update applies the damage.
+        // Stay arms the timer and lists the unit, which entry may not have done; Update applies
+        // the damage.
         if (attackable != null && attackable.gameObject != gameObject && attackable.Faction != damageData.AttackDescription.AttackerFaction)
         {
             applyDamage = true;
+            if (!attackedUnits.Contains(attackable))
+            {
+                attackedUnits.Add(attackable);
+            }
         }
     }
 

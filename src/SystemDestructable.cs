@@ -50,6 +50,8 @@ public class SystemDestructable : BaseSystem {
 					GetComponent<TreasureDropData>().DropLoot();
 				}
 				destructableData.Break();
+				// The attacks left in this step hit a broken crate and count no more.
+				break;
 			}
 		}
 		// Attacks are cleared after processing so none are counted again on the next step.

@@ -314,8 +314,10 @@ public class SystemProjectile : BaseSystem
 
     protected void CheckCollision ( Collider other )
     {
-        // Is the other object attackable?
-        if (attackedUnits.Count >= 1 && !projectileData.AllowMultipleTargets)
+        // Is the other object attackable? A single-target projectile stops after its first unit,
+        // but an explosion still hits every unit in its area.
+        if (attackedUnits.Count >= 1 && !projectileData.AllowMultipleTargets &&
+            projectileData.State != ProjectileState.Exploding)
         {
             return;
         }

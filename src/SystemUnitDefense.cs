@@ -136,7 +136,7 @@ public class SystemUnitDefense : BaseSystem {
 			} else {
 				// Clamping against the running newHealth keeps the unit at 1 however many hits
 				// land in this step, e.g. health 5 and damage 8 give damage 4.
-				if (defenseData.CantDieInTutorial && MainEngine.PlayerProgress.ExpeditionState.currentLevelPack == "tutorial") {
+				if (defenseData != null && defenseData.CantDieInTutorial && MainEngine.PlayerProgress.ExpeditionState.currentLevelPack == "tutorial") {
 					a.Damage = Mathf.Min(a.Damage, newHealth - 1);
 				}
 				newHealth -= a.Damage;
@@ -276,8 +276,9 @@ public class SystemUnitDefense : BaseSystem {
 		case LevelState.ExpeditionOver:
 			// Stops the protection sound when the level ends while the unit is invulnerable, since
 			// FixedUpdate stops it only when invulnerability wears off.
-			if(unitStats.IsInvulnerable) {
+			if(unitStats.IsInvulnerable && !stoppedInvulnerabilitySound) {
 				AkSoundEngine.PostEvent("Stop_Protection", gameObject);
+				stoppedInvulnerabilitySound = true;
 			}
 			break;
 		}

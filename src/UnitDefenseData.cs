@@ -38,7 +38,8 @@ public class UnitDefenseData : BaseComponent
     public void Init(Transform parent, UnitStatsData unitStats)
     {
         // Each field is cleared before its prefab check, so a missing prefab leaves the property
-        // null rather than holding an instance from an earlier Init.
+        // null rather than holding an instance from an earlier Init. That instance is destroyed.
+        if (hitEffect != null) Object.Destroy(hitEffect.gameObject);
         hitEffect = null;
 
         if (hitEffectPrefab != null)
@@ -51,6 +52,7 @@ public class UnitDefenseData : BaseComponent
             effectTransform.SetLocalPosition2D(new Vector2(0f, 30f));
         }
 
+        if (healEffect != null) Object.Destroy(healEffect.gameObject);
         healEffect = null;
 
         if (healEffectPrefab != null)
@@ -61,6 +63,7 @@ public class UnitDefenseData : BaseComponent
             effectTransform.SetLocalPosition2D(new Vector2(0f, 30f));
         }
 
+        if (invulnerableEffect != null) Object.Destroy(invulnerableEffect.gameObject);
         invulnerableEffect = null;
 
         if (invulnerableEffectPrefab != null)
@@ -71,6 +74,7 @@ public class UnitDefenseData : BaseComponent
             effectTransform.SetLocalPosition2D(new Vector2(0f, 30f));
         }
 
+        if (teleportEffectUp != null) Object.Destroy(teleportEffectUp.gameObject);
         teleportEffectUp = null;
 
         if (teleportEffectUpPrefab != null)
@@ -81,6 +85,7 @@ public class UnitDefenseData : BaseComponent
             effectTransform.SetLocalPosition2D(new Vector2(0f, 30f));
         }
 
+        if (teleportEffectDown != null) Object.Destroy(teleportEffectDown.gameObject);
         teleportEffectDown = null;
 
         if (teleportEffectDownPrefab != null)
@@ -92,6 +97,7 @@ public class UnitDefenseData : BaseComponent
             effectTransform.SetLocalPosition2D(new Vector2(0f, 120f));
         }
 
+        if (statusBar != null) Object.Destroy(statusBar.gameObject);
         statusBar = null;
 
         // The status bar needs both a prefab and its own parent transform. Its own Init places it

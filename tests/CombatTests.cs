@@ -357,21 +357,72 @@ public class CombatTests
 	[Fact]
 	public void EachTickOfATrapTheHeroStandsInTakesTheSameShareOfHisHealth()
 	{
-		LevelBuilder.Level level = Load(l =>
-		{
-			GameObject trap = l.Child("Spikes", l.Tile(5, 3));
-			trap.AddComponent<BoxCollider>().size = new Vector3(32f, 32f, 10f);
-			TrapStatsData stats = trap.AddComponent<TrapStatsData>();
-			stats.damageValue = 0.1f;
-			stats.hitsPerSecond = 4f;
-			trap.AddComponent<SystemApplyDamageOnTrigger>();
-		});
+		LevelBuilder.Level level = Load(l => Spikes(l));
 		List<float> hits = new List<float>();
 		level.Knight.UnitStats.OnHealthChanged += (stats, previous) => hits.Add(previous - stats.Health);
 
 		level.Tap(level.Tile(5, 3));
 		TestGame.StepUntil(() => hits.Count >= 4, 120);
 		Assert.All(hits, hit => Assert.Equal(10f, hit));
+	}
+
+	[Fact]
+	public void ATrapThatHitsOnlyWhileAHeroStaysHitsHimThere()
+	{
+		LevelBuilder.Level level = Load(l => Spikes(l).applyOnTriggerEnter = false);
+		level.Tap(level.Tile(5, 3));
+		TestGame.StepUntil(() => level.Knight.UnitStats.Health <= 80f, 120);
+	}
+
+	[Fact]
+	public void AnExplosionThatAllowsOneTargetStillHitsTheUnitInItsArea()
+	{
+		SystemBatSwarm swarm = null;
+		ProjectileData bolt = null;
+		LevelBuilder.Level level = Load(l => { swarm = Swarm(l, l.Tile(6, 3), 1, 0f); bolt = Projectile("Bolt", true); LevelBuilder.Set(bolt, "allowMultipleTargets", false); });
+		int hits = 0;
+		Stats(Bats(swarm)[0]).OnHealthChanged += (stats, previous) => hits++;
+		ProjectileData shot = Shoot(level, bolt, level.Knight.transform.position, Vector2.right, AttackFaction.Allies, level.Archer.gameObject);
+		shot.ExplosionDuration = 1f;
+		TestGame.StepUntil(() => shot == null, 200);
+		Assert.True(hits >= 3, "the explosion hit " + hits + " times");
+	}
+
+	[Fact]
+	public void AMonsterWithoutAnimationOrDefenceDataBitesACloseHeroOnceThoughItHasAProjectileAndTakesHits()
+	{
+		ServiceUnitAttack biter = null;
+		LevelBuilder.Level level = Load(l =>
+		{
+			GameObject go = l.Child("Biter", l.Tile(4, 3));
+			UnitAttackData attack = go.AddComponent<UnitAttackData>();
+			attack.attackFaction = AttackFaction.Monsters;
+			attack.isMeleeAttack = true;
+			attack.projectilePrefab = Projectile("Arrow", false);
+			go.AddComponent<AttackableData>().faction = AttackFaction.Monsters;
+			go.AddComponent<SystemUnitDefense>();
+			biter = go.AddComponent<ServiceUnitAttack>();
+			foreach ((string field, float value) in new[] { ("attackPower", 16f), ("maxHealth", 20f), ("health", 20f) })
+				LevelBuilder.Set(Stats(go.transform), field, value);
+		});
+		biter.Attack(level.Knight.GetComponent<AttackableData>());
+		PlayerLoop.Step(2);
+		// 16 attack against no defence, as a bat's bite.
+		Assert.Equal(100f - 12f, level.Knight.UnitStats.Health);
+		biter.GetComponent<AttackableData>().AddAttack(Blast(0.5f));
+		PlayerLoop.Step(2);
+		Assert.Equal(10f, Stats(biter).Health);
+	}
+
+	// Spikes on tile (5, 3) that hit a tenth of the health on entry and four times a second while a unit stays.
+	static SystemApplyDamageOnTrigger Spikes(LevelBuilder.Level l)
+	{
+		GameObject trap = l.Child("Spikes", l.Tile(5, 3));
+		trap.AddComponent<BoxCollider>().size = new Vector3(32f, 32f, 10f);
+		TrapStatsData stats = trap.AddComponent<TrapStatsData>();
+		stats.damageValue = 0.1f;
+		stats.hitsPerSecond = 4f;
+		return trap.AddComponent<SystemApplyDamageOnTrigger>();
 	}
 
 	// The level with floating-text prefabs.

@@ -94,6 +94,57 @@ public class TrapTests
 	}
 
 	[Fact]
+	public void AnArmedShooterShootsOncePoweredAndStopsWhenDisarmedThoughStillPowered()
+	{
+		ServiceTrap shooter = null;
+		LevelBuilder.Level level = Load(l =>
+		{
+			shooter = Trap(l, "Shooter", l.Tile(1, 10));
+			ProjectileTrapData projectiles = shooter.gameObject.AddComponent<ProjectileTrapData>();
+			projectiles.attackMaxRangeDirection = l.Child("Range", l.Tile(5, 10), shooter.transform).transform;
+			projectiles.projectilePrefab = Arrow();
+			shooter.GetComponent<TimedTrapData>().timeInterval = 0.5f;
+		});
+		Func<ProjectileData> arrow = () => level.Root.GetComponentInChildren<ProjectileData>();
+		shooter.SetPoweredState(true);
+		TestGame.StepUntil(() => arrow() != null, 120);
+		shooter.SetArmState(false);
+		TestGame.StepUntil(() => arrow() == null, 120);
+		for (int i = 0; i < 90; i++, PlayerLoop.Step())
+			Assert.Null(arrow());
+	}
+
+	[Fact]
+	public void APlateStartsATrapThatHasNoActivationData()
+	{
+		ServiceTrap fire = null;
+		ParticleSystem flame = null;
+		LevelBuilder.Level level = Load(l =>
+		{
+			GameObject go = l.Child("Fire", l.Tile(1, 3));
+			Sprite<tk2dAnimatedSprite>(go);
+			go.AddComponent<TrapStatsData>();
+			fire = go.AddComponent<ServiceTrap>();
+			flame = Flame(l, fire);
+			Plate(l, l.Tile(6, 5), true, fire);
+		});
+		Assert.False(flame.isPlaying);
+		WalkTo(level, level.Tile(6, 5), () => flame.isPlaying);
+		Assert.True(fire.TrapData.shouldDoDamage);
+	}
+
+	[Fact]
+	public void HitsLandingInTheStepThatBreaksACrateBreakItOnce()
+	{
+		DestructableData crate = null;
+		LevelBuilder.Level level = Load(l => crate = Crate(l, l.Tile(6, 2)));
+		for (int i = 0; i < 3; i++)
+			crate.GetComponent<AttackableData>().AddAttack(new AttackDescription(Vector2.up, 10f, AttackFaction.Allies, level.Knight.gameObject));
+		PlayerLoop.Step(2);
+		Assert.Equal(1, level.Stats.GetValue(GameplayEventInt.CrateBroken));
+	}
+
+	[Fact]
 	public void HeroWalksToAnUnpoweredTrapsDisarmPositionAndDisarmsIt()
 	{
 		ServiceTrap trap = null;
