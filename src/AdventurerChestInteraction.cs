@@ -54,7 +54,8 @@ public class AdventurerChestInteraction : AdventurerInteraction
 
     public override void UpdateInteraction()
     {
-        if (this.interactable == null)
+        // A chest another adventurer opened meanwhile ends the interaction without opening it again.
+        if (this.interactable == null || this.chestData.IsOpen)
         {
             this.interactable = null;
             this.chestData = null;

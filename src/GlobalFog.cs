@@ -433,7 +433,7 @@ public class GlobalFog : BaseSystem
             // Every reached tile becomes visible, including tiles past the range that are still
             // inside the buffer.
             fogTileData.isVisible = true;
-            fogTileData.isDiscovered = fogTileData.isDiscovered || fogTileData.floodDistance < light.Range;
+            fogTileData.isDiscovered = fogTileData.isDiscovered || fogTileData.floodDistance < maxDistance;
                 
             fogTileData.isDirty = true;
             // How far past the range this tile is, in tiles; negative inside it.
@@ -443,7 +443,7 @@ public class GlobalFog : BaseSystem
             {
                 fogTileData.distanceToEdge = Mathf.Min(1.0f, fogTileData.distanceToEdge);
             }
-            if (dist < -1.5f)
+            else if (dist < -1.5f)
             {
                 fogTileData.distanceToEdge = Mathf.Min(0.0f, fogTileData.distanceToEdge);
             }
@@ -519,10 +519,16 @@ public class GlobalFog : BaseSystem
 
     /// <summary>
     /// Light pass over the visible rect plus five tiles, clamped to the map. distanceToEdge is
-    /// reset to 1, fully fogged, across that range before the lights lower it.
+    /// reset to 1, fully fogged, across that range before the lights lower it, and the tiles lit
+    /// by the last pass are hidden again until a light reaches them.
     /// </summary>
     protected void FixedUpdate()
     {
+        if (gameCamera == null)
+        {
+            return;
+        }
+
         Rect visibleRect = tk2dCameraExt.GetVisibleRect(gameCamera);
 
         TilePosition tileRangeMin;
@@ -545,6 +551,7 @@ public class GlobalFog : BaseSystem
             }
         }
 
+        ResetFogIntensity();
         foreach (FogVisionData lightSource in fogVisions)
         {
             // Disabled lights and lights on inactive objects leave their tiles fogged.
@@ -553,6 +560,7 @@ public class GlobalFog : BaseSystem
                 ApplyLightSource(lightSource, tileRangeMin, tileRangeMax);
             }
         }
+        ApplyFogChanges();
     }
 
     /// <summary>

@@ -247,11 +247,12 @@ public class SystemAdventurerAI : BaseSystem
 
 	/// <summary>
 	/// While the touch is held, the target is re-picked every frame. The first nearby interactable
-	/// some interaction accepts wins; otherwise the touch point becomes a move target.
+	/// some interaction accepts wins; otherwise the touch point becomes a move target. Nothing is
+	/// picked while input is blocked.
 	/// </summary>
 	protected void Update()
     {
-        if(intent.ActiveTouchId != -1)
+        if(!disableInput && intent.ActiveTouchId != -1)
         {
             TouchData touchData = inputData.GetTouchData(intent.ActiveTouchId);
             if (touchData.Phase == TouchPhase.Began || touchData.Phase == TouchPhase.Moved ||
@@ -362,8 +363,9 @@ public class SystemAdventurerAI : BaseSystem
                 {
                     break;
                 }
-                // Already interacting with this target, so nothing is restarted.
-                if (state.CurrentInteraction != null && state.CurrentInteraction.InteractableTarget == intent.Interactable)
+                // Already interacting with this target, so nothing is restarted. An interaction left
+                // over from a time as follower is restarted below.
+                if (state.State == AdventurerState.Interactating && state.CurrentInteraction != null && state.CurrentInteraction.InteractableTarget == intent.Interactable)
                 {
                     break;
                 }

@@ -15,8 +15,8 @@ public class SystemRevealSecretPassage : BaseSystem
     protected TutorialData tutorialData;
     protected MovementData movementData;
 
-    // Character that is allowed to reveal the secret passage open animation.
-    private ServiceAdventurerPartyMember fogRevealingMember;
+    // Number of party members inside the trigger, who reveal the secret passage.
+    private int fogRevealingMembers;
 
     protected override void Awake ()
     {
@@ -27,8 +27,8 @@ public class SystemRevealSecretPassage : BaseSystem
         attackableData = GetComponent<AttackableData>();
         movementData = GetComponent<MovementData>();
 
-        // Holds the last party member that entered the trigger.
-        fogRevealingMember = null;
+        // Counts the party members that entered the trigger and have not left it.
+        fogRevealingMembers = 0;
     }
 
     protected override void Start ()
@@ -104,7 +104,7 @@ public class SystemRevealSecretPassage : BaseSystem
 
         if (partyMemberData != null)
         {
-            this.fogRevealingMember = partyMemberData;
+            ++this.fogRevealingMembers;
         }
     }
 
@@ -121,11 +121,10 @@ public class SystemRevealSecretPassage : BaseSystem
             partyMemberData = other.attachedRigidbody.GetComponent<ServiceAdventurerPartyMember>();
         }
 
-        // Only the tracked member leaving clears it. Another member leaving keeps the passage
-        // treated as occupied.
-        if (partyMemberData == this.fogRevealingMember)
+        // The passage counts as empty only once every member that entered has left.
+        if (partyMemberData != null)
         {
-            this.fogRevealingMember = null;
+            --this.fogRevealingMembers;
         }
 
     }
@@ -182,7 +181,7 @@ public class SystemRevealSecretPassage : BaseSystem
             ServiceAdventurerPartyMember leader = GameScene.Instance.AdventurerParty.Leader;
 
             // hack only disable the fog blocker if someone is inside the secret path.
-            bool hideFog = (leader == null || fogRevealingMember == null);
+            bool hideFog = (leader == null || fogRevealingMembers == 0);
 
             if (hideFog != secretPassageData.fogBlocker.enabled)
             {

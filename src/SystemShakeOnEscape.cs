@@ -13,6 +13,8 @@ public class SystemShakeOnEscape : BaseSystem
     private ShakeData shakeData;
 
     private float shakeIntensity;
+    private Vector3 shakeOffset;
+    private Vector3 shakenPosition;
 
     protected override void Awake ()
     {
@@ -58,6 +60,15 @@ public class SystemShakeOnEscape : BaseSystem
     {
         // Shakes only while escaping and while no modal is open. Either event can switch it.
         shakeData.IsActive = levelState.LevelState == LevelState.Escaping && !sceneModalState.HasModalOpen;
+        // Once shaking stops, the last offset is taken back so the object rests where it was.
+        if (!shakeData.IsActive)
+        {
+            if (transform.position == shakenPosition)
+            {
+                transform.position -= shakeOffset;
+            }
+            shakeOffset = Vector3.zero;
+        }
     }
 
     protected void Update ()
@@ -72,9 +83,15 @@ public class SystemShakeOnEscape : BaseSystem
             }
 
             Vector2 randomDirection = UnityEngine.Random.insideUnitCircle;
-            // The random offset is added to the current position every frame, so offsets
-            // accumulate.
-            transform.position += (Vector3) (randomDirection * shakeIntensity);
+            // The last frame's offset is taken back before the new one is added, unless something
+            // else (the camera follow) has placed the object since, so offsets do not accumulate.
+            if (transform.position == shakenPosition)
+            {
+                transform.position -= shakeOffset;
+            }
+            shakeOffset = (Vector3) (randomDirection * shakeIntensity);
+            transform.position += shakeOffset;
+            shakenPosition = transform.position;
 
             // Linear decay. An intensity of 0.2 with a decay of 0.4 per second reaches zero after
             // 0.5 s.

@@ -15,7 +15,7 @@ public class TeleportTrapData : MonoBehaviour
         // keeps the assigned one.
         if (teleportPotentialLocations.Length > 0)
         {
-            teleportLocation = teleportPotentialLocations[(int)(Random.value * teleportPotentialLocations.Length)];
+            teleportLocation = teleportPotentialLocations[Random.Range(0, teleportPotentialLocations.Length)];
         }
 
         // A trap with nowhere to send the player removes itself.

@@ -173,9 +173,11 @@ public class LevelTests
 		Assert.InRange(ranges.Min(), 79.9f, 86f);
 		Assert.InRange(ranges.Max(), 106f, 112.1f);
 
-		// A tile hidden, then revealed as the leader walks up; the tiles behind the blocker stay dark.
+		// A tile hidden, then revealed as the leader walks up, while the tiles he left fall dark again; the tiles
+		// behind the blocker stay dark.
 		WalkTo(level, 6, 9);
 		WalkTo(level, 11, 9);
+		Assert.True(level.Fog.IsHiddenByFog(level.Tile(4, 4)));
 		Assert.False(level.Fog.IsHiddenByFog(new TilePosition(6, 9)));
 		Assert.False(level.Fog.IsHiddenByFog(new TilePosition(13, 9)));
 		Assert.True(level.Fog.IsHiddenByFog(new TilePosition(14, 9)));
@@ -206,6 +208,32 @@ public class LevelTests
 		Vector3 scale = level.Vignette.scale;
 		PlayerLoop.StepSeconds(0.25f);
 		Assert.True(level.Vignette.scale.x > scale.x);
+	}
+
+	[Fact]
+	public void AShakenObjectStaysRoundItsPlaceWhileEscapingAndComesBackAfter()
+	{
+		Transform rubble = null;
+		LevelBuilder.Level level = LevelBuilder.Load(l =>
+		{
+			l.Info.escapeTime = 2f;
+			rubble = l.Child("Rubble", l.Tile(10, 10)).transform;
+			ShakeData shake = rubble.gameObject.AddComponent<ShakeData>();
+			shake.Intensity = 4f;
+			shake.DecayPerSecond = 8f;
+			rubble.gameObject.AddComponent<SystemShakeOnEscape>();
+		});
+
+		level.McGuffin.IsDiscovered = true;
+		float farthest = 0f;
+		for (int i = 0; i < 600 && level.State.LevelState == LevelState.Escaping; i++)
+		{
+			PlayerLoop.Step();
+			farthest = Mathf.Max(farthest, Vector2.Distance(rubble.position, level.Tile(10, 10)));
+		}
+		Assert.InRange(farthest, 1f, 4f);
+		Assert.Equal(LevelState.LevelFailed, level.State.LevelState);
+		Assert.Equal(level.Tile(10, 10), (Vector2)rubble.position);
 	}
 
 	[Fact]
@@ -285,6 +313,34 @@ public class LevelTests
 		level.McGuffin.IsDiscovered = true;
 		PlayerLoop.Step();
 		Assert.False(mcGuffin.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ALeaderSwappedBackGoesOnToTheChestHeMadeFor()
+	{
+		ChestData chest = null;
+		LevelBuilder.Level level = LevelBuilder.Load(l => chest = Chest(l, l.Tile(6, 6)));
+
+		// The knight makes for the chest, hands the lead to the archer and takes it back: he goes on and opens it, once.
+		level.Tap(level.Tile(6, 6));
+		PlayerLoop.Step(10);
+		Assert.True(level.Archer.RequestLeaderState());
+		PlayerLoop.Step(10);
+		Assert.True(level.Knight.RequestLeaderState());
+		TestGame.StepUntil(() => chest.IsOpen, 300);
+		PlayerLoop.Step(30);
+		Assert.Single(AkSoundEngine.PostedEvents, e => e.Name == "Play_Chest");
+	}
+
+	static ChestData Chest(LevelBuilder.Level level, Vector2 position)
+	{
+		GameObject go = level.Child("Chest", position);
+		go.AddComponent<InteractableData>();
+		level.Child("Selector", position, go.transform).AddComponent<SelectorData>();
+		go.AddComponent<MovementData>();
+		ChestData chest = go.AddComponent<ChestData>();
+		chest.openSoundEvent = "Play_Chest";
+		return chest;
 	}
 
 	// Taps a tile and steps until the leader stands on it (off by the camera's shake while escaping).
