@@ -51,7 +51,7 @@ public class AdventurerAttackInteraction : AdventurerInteraction
 	
 	public override void UpdateInteraction()
 	{
-        if (attack.AttackTarget == null || (!((Behaviour)attack.AttackTarget).enabled))
+        if (attack.AttackTarget == null || !attack.AttackTarget.enabled)
 		{
             // Clearing interactable makes IsInteractionActive false, which ends the interaction.
             interactable = null;
