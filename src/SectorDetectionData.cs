@@ -66,12 +66,12 @@ public class SectorDetectionData : MonoBehaviour
         return (bearing < detectionAngle);
     }
 
-    public bool InInSector(Vector2 center, Transform testTransform)
+    public bool IsInSector(Vector2 center, Transform testTransform)
     {
         Vector2 relative = (Vector2)testTransform.position - center;
         float distance = relative.magnitude;
-        // 57.29578 converts radians to degrees, so the angle matches the units of viewAngle.
-        float angle = 57.29578f * Mathf.Atan2(relative.y, relative.x);
+        // Mathf.Rad2Deg converts radians to degrees, so the angle matches the units of viewAngle.
+        float angle = Mathf.Rad2Deg * Mathf.Atan2(relative.y, relative.x);
         return distance < detectionRange && IsAngleInRange(angle);
     }
 
@@ -87,7 +87,7 @@ public class SectorDetectionData : MonoBehaviour
         // near-zero move does not snap the cone to an arbitrary angle.
         if (direction.sqrMagnitude > 0.1f)
         {
-            viewAngle = 57.29578f * Mathf.Atan2(direction.y, direction.x);
+            viewAngle = Mathf.Rad2Deg * Mathf.Atan2(direction.y, direction.x);
             coneViewSprite.transform.rotation = Quaternion.AngleAxis(viewAngle, Vector3.forward);
         }
     }
