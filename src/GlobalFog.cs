@@ -331,7 +331,7 @@ public class GlobalFog : BaseSystem
 
     }
 
-    protected int EucledianDistance(ref TilePosition posA, ref TilePosition posB)
+    protected int ManhattanDistance(ref TilePosition posA, ref TilePosition posB)
     {
         return Mathf.Abs(posA.x - posB.x) + Mathf.Abs(posA.y - posB.y);
     }
@@ -342,7 +342,7 @@ public class GlobalFog : BaseSystem
     /// </summary>
     protected void ResetFogIntensity()
     {
-        int unreachabeLength = levelTileData.MapWidth*levelTileData.MapHeight;
+        int unreachableLength = levelTileData.MapWidth*levelTileData.MapHeight;
 
         foreach (FogData fogTileData in fogData)
         {
@@ -350,7 +350,7 @@ public class GlobalFog : BaseSystem
             {
                 fogTileData.wasDirty = false;
                 fogTileData.isVisible = false;
-                fogTileData.floodDistance = unreachabeLength;
+                fogTileData.floodDistance = unreachableLength;
             }
         }
     }
