@@ -1162,12 +1162,12 @@ public class SystemTeamSetupController : BaseSystem {
 		MainEngine.PlayerProgress.ExpeditionState.expeditionCost = expeditionCost;
 
 		// Slots 0–3 are indexed directly, so every class needs four non-null active items here.
-		EquipmentData[] tankCharacterSaveState = MainEngine.PlayerProgress.TankState.activeEquipment;
-		int tankCost = tankCharacterSaveState[0].goldCost + tankCharacterSaveState[1].goldCost + tankCharacterSaveState[2].goldCost + tankCharacterSaveState[3].goldCost;
-		EquipmentData[] rangeCharacterSaveState = MainEngine.PlayerProgress.RangeState.activeEquipment;
-		int rangeCost = rangeCharacterSaveState[0].goldCost + rangeCharacterSaveState[1].goldCost + rangeCharacterSaveState[2].goldCost + rangeCharacterSaveState[3].goldCost;
-		EquipmentData[] magicCharacterSaveState = MainEngine.PlayerProgress.MagicState.activeEquipment;
-		int magicCost = magicCharacterSaveState[0].goldCost + magicCharacterSaveState[1].goldCost + magicCharacterSaveState[2].goldCost + magicCharacterSaveState[3].goldCost;
+		EquipmentData[] tankEquipment = MainEngine.PlayerProgress.TankState.activeEquipment;
+		int tankCost = tankEquipment[0].goldCost + tankEquipment[1].goldCost + tankEquipment[2].goldCost + tankEquipment[3].goldCost;
+		EquipmentData[] rangeEquipment = MainEngine.PlayerProgress.RangeState.activeEquipment;
+		int rangeCost = rangeEquipment[0].goldCost + rangeEquipment[1].goldCost + rangeEquipment[2].goldCost + rangeEquipment[3].goldCost;
+		EquipmentData[] magicEquipment = MainEngine.PlayerProgress.MagicState.activeEquipment;
+		int magicCost = magicEquipment[0].goldCost + magicEquipment[1].goldCost + magicEquipment[2].goldCost + magicEquipment[3].goldCost;
 		GlobalFlurryManager.logEventWithParameters(AnalyticsEvents.TotalEquipmentCost, false,
 		   	new string[] {
 				"Cost", (tankCost + rangeCost + magicCost).ToString(),
@@ -1359,9 +1359,9 @@ public class SystemTeamSetupController : BaseSystem {
 		}
 	}
 	
-	private void OnHoldTimerExpired(Timer obj) {}
+	private void OnHoldTimerExpired(Timer timer) {}
 	
-	private void OnDoubleTapTimerExpired(Timer obj) {
+	private void OnDoubleTapTimerExpired(Timer timer) {
 		tapCount = 0;
 	}
 	
@@ -1489,9 +1489,9 @@ public class SystemTeamSetupController : BaseSystem {
 		UpdateRemoveAllButton();
 	}
 	
-	private void OnHeroNameChange(tk2dUITextInput obj) {
+	private void OnHeroNameChange(tk2dUITextInput textInput) {
 		int heroClass = (int)selectedHeroClass;
-		MainEngine.PlayerProgress.CharacterSaveStates[heroClass].name = obj.Text;
+		MainEngine.PlayerProgress.CharacterSaveStates[heroClass].name = textInput.Text;
 	}
 	
 	private void UpdateActiveItem(int id) {
@@ -1554,13 +1554,13 @@ public class SystemTeamSetupController : BaseSystem {
 		// Stats are recomputed from the current equipment before they are shown.
 		saveState.CalculateStats();
 
-		// Bounced labels update after 1.5 s and animate over 0.3 s.
-		float delay = 1.5f;
+		// Bounced labels grow to 1.5 times their size and back over 0.3 s.
+		float bounceScale = 1.5f;
 		float duration = 0.3f;
 		if(withBounce == true) {
-			textAttackValue.SetTextWithBounce(saveState.attack.ToString(), delay, duration);
-			textDefenseValue.SetTextWithBounce(saveState.defense.ToString(), delay, duration);
-			textHealthValue.SetTextWithBounce(saveState.maxHealth.ToString(), delay, duration);
+			textAttackValue.SetTextWithBounce(saveState.attack.ToString(), bounceScale, duration);
+			textDefenseValue.SetTextWithBounce(saveState.defense.ToString(), bounceScale, duration);
+			textHealthValue.SetTextWithBounce(saveState.maxHealth.ToString(), bounceScale, duration);
 		}
 		else {
 			textAttackValue.SetText(saveState.attack.ToString());
@@ -1577,7 +1577,7 @@ public class SystemTeamSetupController : BaseSystem {
 		case HeroClass.Tank: 
 			blockStatsValue.Show();
 			if(withBounce == true) {
-				textBlockValue.SetTextWithBounce(saveState.blockChance.ToString(), delay, duration);	
+				textBlockValue.SetTextWithBounce(saveState.blockChance.ToString(), bounceScale, duration);	
 			}
 			else {
 				textBlockValue.SetText(saveState.blockChance.ToString());
@@ -1586,7 +1586,7 @@ public class SystemTeamSetupController : BaseSystem {
 		case HeroClass.Range:
 			critStatsValue.Show();
 			if(withBounce == true) {
-				textCritValue.SetTextWithBounce(saveState.criticalFactor.ToString(), delay, duration);
+				textCritValue.SetTextWithBounce(saveState.criticalFactor.ToString(), bounceScale, duration);
 			}
 			else {
 				textCritValue.SetText(saveState.criticalFactor.ToString());
@@ -1595,7 +1595,7 @@ public class SystemTeamSetupController : BaseSystem {
 		case HeroClass.Magic:
 			magicStatsValue.Show();
 			if(withBounce == true) {
-				textMagicValue.SetTextWithBounce(saveState.magicPower.ToString(), delay, duration);
+				textMagicValue.SetTextWithBounce(saveState.magicPower.ToString(), bounceScale, duration);
 			}
 			else {
 				textMagicValue.SetText(saveState.magicPower.ToString());
@@ -1900,16 +1900,16 @@ public class SystemTeamSetupController : BaseSystem {
 		}
 
 		int count = 0;
-		int missingMacGuffin0 = 100;
+		int macGuffinId = 100;
 		// TryGetValue sets count to 0 when the key is absent, so a missing entry shows 0 rather
 		// than the previous counter's value.
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin0, out count);
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		tankTier1MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
-		missingMacGuffin0 = 200;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin0, out count);
+		macGuffinId = 200;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		tankTier2MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
-		missingMacGuffin0 = 300;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin0, out count);
+		macGuffinId = 300;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		tankTier3MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
 	}
 
@@ -1937,14 +1937,14 @@ public class SystemTeamSetupController : BaseSystem {
 		}
 
 		int count = 0;
-		int missingMacGuffin1 = 101;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin1, out count);
+		int macGuffinId = 101;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		rangeTier1MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
-		missingMacGuffin1 = 201;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin1, out count);
+		macGuffinId = 201;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		rangeTier2MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
-		missingMacGuffin1 = 301;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin1, out count);
+		macGuffinId = 301;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		rangeTier3MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
 	}
 
@@ -1972,14 +1972,14 @@ public class SystemTeamSetupController : BaseSystem {
 		}
 
 		int count = 0;
-		int missingMacGuffin2 = 102;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin2, out count);
+		int macGuffinId = 102;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		magicTier1MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
-		missingMacGuffin2 = 202;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin2, out count);
+		macGuffinId = 202;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		magicTier2MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
-		missingMacGuffin2 = 302;
-		MainEngine.PlayerProgress.MacGuffins.TryGetValue(missingMacGuffin2, out count);
+		macGuffinId = 302;
+		MainEngine.PlayerProgress.MacGuffins.TryGetValue(macGuffinId, out count);
 		magicTier3MacGuffinCount.SetTextWithBounce(count.ToString(), 1.25f, 0.5f);
 	}
 
@@ -1988,9 +1988,9 @@ public class SystemTeamSetupController : BaseSystem {
 		bool tankCanUnlock = false;
 		bool rangeCanUnlock = false;
 		bool magicCanUnlock = false;
-		bool tankMissingFieryHelmetsOnly = false;
-		bool rangeMissingLifegivingFiresOnly = false;
-		bool magicMissBrightArmorsOnly = false;
+		bool tankCanUnlockWithGems = false;
+		bool rangeCanUnlockWithGems = false;
+		bool magicCanUnlockWithGems = false;
 		unlockItems = equipmentListContentTank.GetComponentsInChildren<UnlockItemData>(true);
 		foreach(UnlockItemData unlock in unlockItems) {
 			unlock.UpdateUnlockInfo();
@@ -2001,7 +2001,7 @@ public class SystemTeamSetupController : BaseSystem {
 				break;
 			}
 			if (unlock.CanUnlockWithGems()) {
-				tankMissingFieryHelmetsOnly = true;
+				tankCanUnlockWithGems = true;
 			}
 		}
 
@@ -2013,7 +2013,7 @@ public class SystemTeamSetupController : BaseSystem {
 				break;
 			}
 			if (unlock.CanUnlockWithGems()) {
-				rangeMissingLifegivingFiresOnly = true;
+				rangeCanUnlockWithGems = true;
 			}
 		}
 
@@ -2025,7 +2025,7 @@ public class SystemTeamSetupController : BaseSystem {
 				break;
 			}
 			if (unlock.CanUnlockWithGems()) {
-				magicMissBrightArmorsOnly = true;
+				magicCanUnlockWithGems = true;
 			}
 		}
 
@@ -2035,9 +2035,9 @@ public class SystemTeamSetupController : BaseSystem {
 
 		// The gem badge shows only when no item can be unlocked with tokens and at least one can
 		// be unlocked with gems.
-		newBadgeTankGems.SetActive(!tankCanUnlock && tankMissingFieryHelmetsOnly);
-		newBadgeRangeGems.SetActive(!rangeCanUnlock && rangeMissingLifegivingFiresOnly);
-		newBadgeMagicGems.SetActive(!magicCanUnlock && magicMissBrightArmorsOnly);
+		newBadgeTankGems.SetActive(!tankCanUnlock && tankCanUnlockWithGems);
+		newBadgeRangeGems.SetActive(!rangeCanUnlock && rangeCanUnlockWithGems);
+		newBadgeMagicGems.SetActive(!magicCanUnlock && magicCanUnlockWithGems);
 	}
 
 	private bool ShowUnlockArrows(bool show, bool includeGemUnlocks) {
