@@ -1331,7 +1331,7 @@ public class SystemGameSceneController : BaseSystem
 				// id left when no mac guffin was found.
 				tk2dTextMesh macGuffinCounter = FindMacGuffinStashCounter(levelStats.CollectedMacGuffinId);
 				// This re-enables the mac guffin object that SyncWinModalData(true) deactivated.
-				SequenceAction loud = Actions.GameObjectSetActive(winModal.collectedMacGuffin.LocalGameObject, true);
+				SequenceAction showMacGuffin = Actions.GameObjectSetActive(winModal.collectedMacGuffin.LocalGameObject, true);
 				SequenceAction grow = Actions.ScaleTimed(winModal.collectedMacGuffin.LocalTransform, fromScale, toScale, duration);
 				SequenceAction popOut = Actions.BounceTransformTimed(winModal.collectedMacGuffin.transform, toScale, overshotScale, duration);
 				// Delay(0f) stands in when no mac guffin was found, so the Then list below keeps
@@ -1341,29 +1341,29 @@ public class SystemGameSceneController : BaseSystem
 				}) : Actions.Delay(0f);
 				SequenceAction showText = Actions.UpdateOnce(() => { winModal.macGuffinName.gameObject.SetActive(true); });
 				SequenceAction popInStash = Actions.TextMeshSetText(macGuffinCounter, (count+1).ToString());
-				SequenceAction disappear = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
+				SequenceAction playMacGuffinZoom = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
 				SequenceAction delay = Actions.Delay(delayBetweenRows);
 				
 				// The mac guffin appears and shrinks from 5x to 1x. Then it pops, plays the zoom
 				// sound and reveals glow and name. Then the stash counter updates and the row gap
 				// runs.
-				delayedActionCursor.Then(loud, grow.Then(popOut, disappear, showGlow, showText).Then(popInStash, delay));
+				delayedActionCursor.Then(showMacGuffin, grow.Then(popOut, playMacGuffinZoom, showGlow, showText).Then(popInStash, delay));
 				delayedActionCursor = delay;
 			}
 			
 			if (levelGoldCollected > 0) {
-				SequenceAction yeah = Actions.UpdateOnce(() => { winModal.goldParticleSystem.Play(); });
-				SequenceAction yeahDone = Actions.UpdateOnce(() => { winModal.goldParticleSystem.Stop(); });
+				SequenceAction playGoldParticles = Actions.UpdateOnce(() => { winModal.goldParticleSystem.Play(); });
+				SequenceAction stopGoldParticles = Actions.UpdateOnce(() => { winModal.goldParticleSystem.Stop(); });
 				// The count-up time scales with gold and is held between 0.35 s and 1.5 s. 200
 				// gold gives 0.2, raised to 0.35 s; 800 gold gives 0.8 s; 3000 gold is capped at
 				// 1.5 s.
 				float duration = Mathf.Clamp((levelGoldCollected / 1000f), 0.35f, 1.5f);
 				
-				SequenceAction counter1 = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Start_Results_Beep_Loop", this.gameObject); });
+				SequenceAction startGoldBeepLoop = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Start_Results_Beep_Loop", this.gameObject); });
 				// Positive values get a plus sign and zero prints bare, so 250 shows "+250" and 0
 				// shows "0".
 				SequenceAction goldCount = Actions.UpdateTextCounter(winModal.goldCollectedCounter, 0, levelGoldCollected, duration, "+#;-#;0");
-				delayedActionCursor.Then(yeah, counter1, goldCount);
+				delayedActionCursor.Then(playGoldParticles, startGoldBeepLoop, goldCount);
 				delayedActionCursor = goldCount;
 				
 				float bounceGemDuration = 0.3f;
@@ -1378,26 +1378,26 @@ public class SystemGameSceneController : BaseSystem
 					SequenceAction delay1 = Actions.Delay(0.3f);
 					SequenceAction showDoubleText = Actions.GameObjectSetActive(winModal.doubleGold, true);
 					SequenceAction popInDoubleGold = Actions.BounceTransformTimed(winModal.doubleGold.transform, Vector2.one, bounceGemScale, bounceGemDuration);
-					SequenceAction counter2 = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
+					SequenceAction playDoubleGoldZoom = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
 					SequenceAction setText = Actions.TextMeshSetText(winModal.goldCollectedCounter, goldCollectedTotal.ToString("+#;-#;0"));
 					SequenceAction popInGold = Actions.BounceTransformTimed(winModal.goldCollectedRoot.transform, Vector2.one, bounceGemScale, bounceGemDuration);
 					
 					// Both chains hang off delay1: the double-gold badge and the doubled counter
 					// start together 0.3 s after the count-up.
 					delay1.Then(showDoubleText, popInDoubleGold);
-					delay1.Then(setText, counter2, popInGold);
+					delay1.Then(setText, playDoubleGoldZoom, popInGold);
 					delayedActionCursor.Then(delay1);
 					// Later steps continue from the gold bounce, not from the badge bounce.
 					delayedActionCursor = popInGold;
 				}
 				
-				SequenceAction counter3 = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Stop_Results_Beep_Loop", this.gameObject); });
+				SequenceAction stopGoldBeepLoop = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Stop_Results_Beep_Loop", this.gameObject); });
 				SequenceAction popIn = Actions.BounceTransformTimed(winModal.goldCollectedCounter.transform, Vector2.one, bounceGemScale, bounceGemDuration);
-				SequenceAction counter4 = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
+				SequenceAction playGoldZoom = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
 				
-				delayedActionCursor.Then(counter3);
-				delayedActionCursor.Then(popIn, counter4.Then(yeahDone));
-				delayedActionCursor = yeahDone;
+				delayedActionCursor.Then(stopGoldBeepLoop);
+				delayedActionCursor.Then(popIn, playGoldZoom.Then(stopGoldParticles));
+				delayedActionCursor = stopGoldParticles;
 				
 				SequenceAction delay = Actions.Delay(delayBetweenRows);
 				delayedActionCursor.Then(delay);
@@ -1406,7 +1406,7 @@ public class SystemGameSceneController : BaseSystem
 			
 			if (levelGemsCollected > 0) {
 				// One particle is emitted per gem collected.
-				SequenceAction par = Actions.UpdateOnce(() => { winModal.gemParticleSystem.Emit(levelGemsCollected); });
+				SequenceAction emitGemParticles = Actions.UpdateOnce(() => { winModal.gemParticleSystem.Emit(levelGemsCollected); });
 				
 				float duration = 0.35f;
 				float bounceGemDuration = 0.3f;
@@ -1414,14 +1414,14 @@ public class SystemGameSceneController : BaseSystem
 				
 				// A single gem plays a one-shot beep instead of starting the loop. The stop event
 				// is still posted afterwards.
-				SequenceAction gemCounter1 = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( (levelGemsCollected > 1 ? "Start_Results_Beep_Loop" : "Play_Results_Beep"), this.gameObject); });
+				SequenceAction startGemsBeep = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( (levelGemsCollected > 1 ? "Start_Results_Beep_Loop" : "Play_Results_Beep"), this.gameObject); });
 				SequenceAction gemCount = Actions.UpdateTextCounter(winModal.gemsCollectedCounter, 0, levelGemsCollected, duration, "+#;-#;0");
-				SequenceAction gemCounter2 = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Stop_Results_Beep_Loop", this.gameObject); });
+				SequenceAction stopGemsBeepLoop = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Stop_Results_Beep_Loop", this.gameObject); });
 				SequenceAction gemsBounce = Actions.BounceTransformTimed(winModal.gemsCollectedCounter.transform, Vector2.one, bounceGemScale, bounceGemDuration);
 				SequenceAction gemsCount = Actions.TextMeshSetText(winModal.gemsCollectedCounter, levelGemsCollected.ToString());
-				SequenceAction gemCounter3 = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
+				SequenceAction playGemsZoom = Actions.UpdateOnce(() => { AkSoundEngine.PostEvent( "Play_Results_Zoom", this.gameObject); });
 				SequenceAction delay = Actions.Delay(delayBetweenRows);
-				delayedActionCursor.Then(gemCounter1, par, gemCount.Then(gemCounter2).Then(gemsCount, gemCounter3, gemsBounce.Then(delay)));
+				delayedActionCursor.Then(startGemsBeep, emitGemParticles, gemCount.Then(stopGemsBeepLoop).Then(gemsCount, playGemsZoom, gemsBounce.Then(delay)));
 				delayedActionCursor = delay;
 			}
 			
@@ -1592,9 +1592,9 @@ public class SystemGameSceneController : BaseSystem
 			{
 				SceneSwitchOptions sceneSwitchOptions = SceneSwitchOptions.RequiresLoadingScreen | SceneSwitchOptions.UnloadOtherScenes;
 				// Ads on the next switch depend on isLevelPrepTutoItemCompleted.
-				bool showingTutoTip = MainEngine.PlayerProgress.CompletionState.isLevelPrepTutoItemCompleted;
+				bool levelPrepTutoCompleted = MainEngine.PlayerProgress.CompletionState.isLevelPrepTutoItemCompleted;
 				
-				if (showingTutoTip)
+				if (levelPrepTutoCompleted)
 				{
 					sceneSwitchOptions = sceneSwitchOptions | SceneSwitchOptions.DisplayAds;
 				}
