@@ -177,7 +177,6 @@ public class SystemUIMapIndicatorManager : BaseSystem {
 		} else {
 			indicator.gameObject.Show();
 			direction.Normalize();
-			Vector2 halfScreen = LocalScene.FindTkCameraUI().ScreenExtents.center;
 			// Local to the leader, so the marker sits on a circle of indicatorRadius around the
 			// leader, facing the target.
 			indicator.transform.SetLocalPosition2D(indicatorRadius * direction);
