@@ -161,7 +161,7 @@ public class UnlockItemData : MonoBehaviour
             }
 
             MacGuffinDescription macGuffin = MainEngine.MacGuffins.GetMacGuffin(missingMacGuffinId);
-            int gemCost = MainEngine.Prices.MacGuffins[(int)(macGuffin.tier - 1)];
+            int gemCost = MainEngine.Prices.MacGuffins[macGuffin.tier - 1];
             MainEngine.CurrencyManager.SpendCurrency(CurrencyType.Premium, gemCost);
         }
     }
