@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 // This component attempts to capture the current screen as a *.PNG in full size
-// This component should be attached to a farrago of root GameObject
+// This component should be attached to a root GameObject
 public class SystemImageGenerator : MonoBehaviour
 {
     public Camera renderCamera;         // Camera to provide which area of overall 2D plane will be captured.
