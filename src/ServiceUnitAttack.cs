@@ -249,7 +249,7 @@ public class ServiceUnitAttack : BaseComponent
 		if (this.animationData != null && this.unitStats.HeroClass == HeroClass.Range)
 		{
 			// Cache projectile texture info.
-			int equipmentSlot = 3;  // Off hand.
+			int equipmentSlot = (int)EquipmentSlot.OffHand;  // Off hand.
 			// Custom equipment in the slot takes precedence over active equipment.
 			EquipmentData equipData = charState.customEquipment[equipmentSlot] != null ? charState.customEquipment[equipmentSlot] : charState.activeEquipment[equipmentSlot];
 			if (equipData != null)
