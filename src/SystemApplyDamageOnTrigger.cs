@@ -47,9 +47,9 @@ public class SystemApplyDamageOnTrigger : BaseSystem
         if (elapsedTime >= applyTime)
         {
             elapsedTime = 0f;
-            foreach (AttackableData obj in attackedUnits)
+            foreach (AttackableData attackedUnit in attackedUnits)
             {
-                obj.AddAttack(damageData.AttackDescription.Clone());
+                attackedUnit.AddAttack(damageData.AttackDescription.Clone());
             }
         }
     }
