@@ -158,15 +158,15 @@ public class SystemBatAI : BaseSystem
 	{
 		if (attackSystem.AttackTarget == null && description.AttackerFaction == AttackFaction.Player)
 		{
-			UnitStatsData unitStats = description.Attacker.GetComponent<UnitStatsData>();
+			UnitStatsData attackerStats = description.Attacker.GetComponent<UnitStatsData>();
 			
-			if (unitStats == null)
+			if (attackerStats == null)
 			{
 				description.CriticalMultiplier = 1.5f;
 			}
 			else
 			{
-				description.CriticalMultiplier = unitStats.CriticalMultiplier;
+				description.CriticalMultiplier = attackerStats.CriticalMultiplier;
 			}
 			
 			description.IsCritical = true;
@@ -257,7 +257,7 @@ public class SystemBatAI : BaseSystem
 			}
 		}
 		
-		if (attackSystem.AttackTarget == null && attackSystem.AttackTarget == null)
+		if (attackSystem.AttackTarget == null)
 		{
 			IsAngry = false;
 			if (ShouldGetBack())
