@@ -26,7 +26,7 @@ public class SystemCrateStateTutorial : BaseSystem {
 		}
 		base.UnregisterDataEvents();
 	}
-	private void OnCrateBreak(DestructableData trap) {
+	private void OnCrateBreak(DestructableData crate) {
 		// Enabling runs first, so an object listed in both arrays ends up disabled.
 		foreach(GameObject go in enableOnBreak) {
 			go.SetActive(true);

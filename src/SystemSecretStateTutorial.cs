@@ -44,7 +44,7 @@ public class SystemSecretStateTutorial : BaseSystem
         base.UnregisterDataEvents();
     }
     
-    void OnSecretOpened(SecretPassageData trap)
+    void OnSecretOpened(SecretPassageData passage)
 		{
 		// TutorialData is read from this same object. If it is absent, GetComponent passes null to
 		// ShowTutorial.
