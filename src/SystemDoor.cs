@@ -52,8 +52,8 @@ public class SystemDoor : BaseSystem {
 			GameScene.Instance.FindLevelStatsData().LogEvent(GameplayEventInt.KeyUsed);
 		}
 		
-		string message2 = LocalizationManager.String("ingame_doors");
-		LocalScene.FloatingText.SpawnText(LocalTransform.GetPosition2D(), message2, Fonts.TitleFont, Color.white, Vector2.up, 2, 0.75f);
+		string openedMessage = LocalizationManager.String("ingame_doors");
+		LocalScene.FloatingText.SpawnText(LocalTransform.GetPosition2D(), openedMessage, Fonts.TitleFont, Color.white, Vector2.up, 2, 0.75f);
 		AkSoundEngine.SetSwitch("Door", "Open", gameObject);
 		AkSoundEngine.PostEvent("Play_Door", gameObject);
 		doorData.SetDoor(true);
