@@ -83,9 +83,9 @@ public class SystemProjectile : BaseSystem
 
         // The shadow's world position is saved before the rotation and restored after it, so
         // turning this transform leaves the shadow where it was.
-        Vector3 localPosition = new Vector3();
+        Vector3 shadowPosition = new Vector3();
         if(projectileData.shadowObject != null)
-            localPosition = projectileData.shadowObject.transform.position;
+            shadowPosition = projectileData.shadowObject.transform.position;
 
         // Direction and orientation.
         LocalTransform.rotation = Quaternion.FromToRotation(
@@ -95,7 +95,7 @@ public class SystemProjectile : BaseSystem
         initialPosition = LocalTransform.position;
 
         if(projectileData.shadowObject != null)
-            projectileData.shadowObject.transform.position = localPosition;
+            projectileData.shadowObject.transform.position = shadowPosition;
 
         // Calculate scale.
         if (projectileSprite != null) {
