@@ -143,12 +143,12 @@ public class SystemUnitDefense : BaseSystem {
 				if(attackableData.Faction == AttackFaction.Allies) {
 					AchievementHelper.DidTakeDamage = true;
 				}
-				Fonts mFont = Fonts.HitFont;
+				Fonts damageFont = Fonts.HitFont;
 				if(a.IsCritical) {
-					mFont = Fonts.CriticalHitFont;
+					damageFont = Fonts.CriticalHitFont;
 					LocalScene.FloatingText.SpawnText(LocalTransform.position, LocalizationManager.String("ingame_critical"), Fonts.CombatStatusFont, Color.white, Vector2.up, 2.5f, 1f);
 				}
-				LocalScene.FloatingText.SpawnText(LocalTransform.position, a.Damage.ToString(), mFont, Color.white, Vector2.up, 4f, 2f);
+				LocalScene.FloatingText.SpawnText(LocalTransform.position, a.Damage.ToString(), damageFont, Color.white, Vector2.up, 4f, 2f);
 				levelStats.LogEvent(attackableData.Faction == AttackFaction.Allies ? 
 					GameplayEventFloat.AdventurerDamageTaken : GameplayEventFloat.MonsterDamageTaken, a.Damage);
 				if(defenseData != null && defenseData.HitEffect != null) {
@@ -257,7 +257,7 @@ public class SystemUnitDefense : BaseSystem {
 				}
 				MainEngine.PlayerProgress.ExpeditionState.monstersKilled++;
 			}
-			if((int)attackableData.Faction == (int)AttackFaction.Allies) {
+			if(attackableData.Faction == AttackFaction.Allies) {
 				if(lastAttack == AttackFaction.Bomb) {
 					AchievementHelper.ReportProgress(AchievementHelper.Pinata,1);
 				} else if(lastAttack == AttackFaction.Traps) {
