@@ -11,9 +11,9 @@ public class TreasureData : MonoBehaviour
         // and y.
         foreach (GameObject treasure in treasures)
         {
-            Object go = Instantiate(treasure);
-            ((GameObject)go).transform.parent = this.transform;
-            ((GameObject)go).transform.localPosition = new Vector3(Random.value*64 - 32, Random.value*64-32, 0);
+            GameObject go = (GameObject)Instantiate(treasure);
+            go.transform.parent = this.transform;
+            go.transform.localPosition = new Vector3(Random.value*64 - 32, Random.value*64-32, 0);
         }
     }
 }
