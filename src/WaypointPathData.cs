@@ -14,9 +14,9 @@ public class WaypointPathData : MonoBehaviour
     public void OnDrawGizmosSelected() {
         Gizmos.color = Color.green;
 
-        foreach (Transform transfrom in waypoints)
+        foreach (Transform waypoint in waypoints)
         {
-            Gizmos.DrawCube(transfrom.position, Vector3.one * 10);
+            Gizmos.DrawCube(waypoint.position, Vector3.one * 10);
         }
 
         // Stops at Count - 1 so the last waypoint has no outgoing line. A single waypoint draws no
