@@ -2,7 +2,7 @@ using UnityEngine;
 
 // This component helps to keep the 2DToolkit, tk2dCamera component (attached to same GameObject),
 // simulated viewing area (not a camera at all, but a rough approximation to one for ortho projection)  
-// inside the 'display area' as defined by the gris tile area which defines the planar region of the level (the map).
+// inside the 'display area' as defined by the grid tile area which defines the planar region of the level (the map).
 [RequireComponent(typeof(tk2dCamera))]
 [RequireComponent(typeof(Transform))]
 public class SystemKeepCameraInLevel : BaseSystem

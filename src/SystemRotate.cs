@@ -10,7 +10,7 @@
 public class SystemRotate : BaseSystem
 {
 	/// <summary>
-	/// Automatically loop between start and end angle rand rotate.
+	/// Automatically loop between start and end angle and rotate.
 	/// </summary>
     public bool loop;
 	
@@ -20,7 +20,7 @@ public class SystemRotate : BaseSystem
 	public bool autoStart;
 	
 	/// <summary>
-	/// Satar rotation angle.
+	/// Start rotation angle.
 	/// </summary>
     public float startAngle;
 	
