@@ -598,7 +598,7 @@ public class SystemGamePreparationController : BaseSystem
 
 		// The balance is read before any spending so that "Currency Pre-Purchase" reports what the
 		// player had, not what is left.
-		int priceBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
+		int currencyBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
 
 		int price = MainEngine.Prices.Premium_Heal;
 		// Revive pricing applies only when health is exactly 0. UpdateLabels shows "revive" for
@@ -617,7 +617,7 @@ public class SystemGamePreparationController : BaseSystem
 			GlobalFlurryManager.logEventWithParameters(AnalyticsEvents.HeroHealingBought, false, new string[]{
 				"Hero Class", hero.ToString(),
 				"Revive", (MainEngine.PlayerProgress.CharacterSaveStates[(int)hero].currentHealth == 0f).ToString(),
-				"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+				"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 				"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 				"Expedition Count", MainEngine.PlayerProgress.CompletionState.ReadableExpeditionCount});
 
@@ -634,7 +634,7 @@ public class SystemGamePreparationController : BaseSystem
 				GlobalFlurryManager.logEventWithParameters("Hard Currency Spent", false, new string[]{
 					"Reason", MainEngine.PlayerProgress.CharacterSaveStates[(int)hero].currentHealth == 0f ? "Character Revive" : "Character Heal" ,
 					"Quantity", price.ToString(),
-					"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+					"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 					"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 					"Expedition Count", MainEngine.PlayerProgress.CompletionState.ReadableExpeditionCount});
 			}
@@ -681,7 +681,7 @@ public class SystemGamePreparationController : BaseSystem
 		// Clicks are ignored once the inventory can't take more bombs.
 		if (MainEngine.PlayerProgress.InventoryState.CanRefillBombs())
 		{
-			int priceBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
+			int currencyBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
 
 			// Same free-while-tutorial rule as Heal, but keyed to the item tutorial flag. It
 			// shares one flag with the other two refills and with UpdateCosts.
@@ -692,7 +692,7 @@ public class SystemGamePreparationController : BaseSystem
 					"Consumable", "Bombs",
 					"Currency Type", "Premium",
 					"Price", MainEngine.Prices.Premium_RefillBombs.ToString(),
-					"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+					"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 					"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 					"Expedition Count", MainEngine.PlayerProgress.CompletionState.ReadableExpeditionCount});
 
@@ -701,7 +701,7 @@ public class SystemGamePreparationController : BaseSystem
 					GlobalFlurryManager.logEventWithParameters("Hard Currency Spent", false, new string[]{
 						"Reason", "Bombs",
 						"Quantity", MainEngine.Prices.Premium_RefillBombs.ToString(),
-						"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+						"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 						"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 						"Expedition Count", MainEngine.PlayerProgress.CompletionState.ReadableExpeditionCount});
 				}
@@ -736,7 +736,7 @@ public class SystemGamePreparationController : BaseSystem
 		// Same flow as OnBombsClicked, with healing potions.
 		if (MainEngine.PlayerProgress.InventoryState.CanRefillHealingPotions())
 		{
-			int priceBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
+			int currencyBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
 
 			if (!MainEngine.PlayerProgress.CompletionState.isLevelPrepTutoItemCompleted || MainEngine.CurrencyManager.SpendCurrency(CurrencyType.Premium, MainEngine.Prices.Premium_RefillHealingPotions))
 			{
@@ -745,7 +745,7 @@ public class SystemGamePreparationController : BaseSystem
 					"Consumable", "Healing Potions",
 					"Currency Type", "Premium",
 					"Price", MainEngine.Prices.Premium_RefillHealingPotions.ToString(),
-					"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+					"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 					"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 					"Expedition Count", MainEngine.PlayerProgress.CompletionState.ReadableExpeditionCount});
 
@@ -754,7 +754,7 @@ public class SystemGamePreparationController : BaseSystem
 					GlobalFlurryManager.logEventWithParameters("Hard Currency Spent", false, new string[]{
 						"Reason", "Healing Potion",
 						"Quantity", MainEngine.Prices.Premium_RefillHealingPotions.ToString(),
-						"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+						"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 						"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 						"Expedition Count", MainEngine.PlayerProgress.CompletionState.expeditionCounter.ToString()});
 				}
@@ -785,7 +785,7 @@ public class SystemGamePreparationController : BaseSystem
 		// Same flow as OnBombsClicked, with invulnerability potions.
 		if (MainEngine.PlayerProgress.InventoryState.CanRefillInvulnerabilityPotions())
 		{
-			int priceBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
+			int currencyBeforePurchase = MainEngine.CurrencyManager.GetCurrencyValue(CurrencyType.Premium);
 
 			if (!MainEngine.PlayerProgress.CompletionState.isLevelPrepTutoItemCompleted || MainEngine.CurrencyManager.SpendCurrency(CurrencyType.Premium, MainEngine.Prices.Premium_RefillInvulnerabilityPotions))
 			{
@@ -794,7 +794,7 @@ public class SystemGamePreparationController : BaseSystem
 					"Consumable", "Invulnerability Potions",
 					"Currency Type", "Premium",
 					"Price", MainEngine.Prices.Premium_RefillInvulnerabilityPotions.ToString(),
-					"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+					"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 					"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 					"Expedition Count", MainEngine.PlayerProgress.CompletionState.ReadableExpeditionCount});
 
@@ -803,7 +803,7 @@ public class SystemGamePreparationController : BaseSystem
 					GlobalFlurryManager.logEventWithParameters("Hard Currency Spent", false, new string[]{
 						"Reason", "Protection Potion",
 						"Quantity", MainEngine.Prices.Premium_RefillInvulnerabilityPotions.ToString(),
-						"Currency Pre-Purchase", priceBeforePurchase.ToString(),
+						"Currency Pre-Purchase", currencyBeforePurchase.ToString(),
 						"Level Index", MainEngine.PlayerProgress.ExpeditionState.ReadableLevelIndex,
 						"Expedition Count", MainEngine.PlayerProgress.CompletionState.expeditionCounter.ToString()});
 				}
