@@ -98,12 +98,12 @@ public class StoreItemData : MonoBehaviour
 
                     if (compareGems) 
                     {
-                        float itemBaseCoinP = MainEngine.Prices.GemValues[baseValueComparator];
+                        float itemBaseGemP = MainEngine.Prices.GemValues[baseValueComparator];
 
                         float baseP = Mathf.Round(float.Parse(basePackage.price, NumberStyles.Currency));
                         float selectedP = Mathf.Round(float.Parse(product.price, NumberStyles.Currency));
                         float freqPrice = selectedP / baseP;
-                        bestGems = (MainEngine.Prices.GemValues[id] / (itemBaseCoinP * freqPrice) - 1) * 100;
+                        bestGems = (MainEngine.Prices.GemValues[id] / (itemBaseGemP * freqPrice) - 1) * 100;
                     }
                     // The larger percentage is shown. If neither compare flag is set, the text
                     // reads "+0%".
