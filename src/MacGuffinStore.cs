@@ -43,13 +43,13 @@ public class MacGuffinStore
 			JSONNode jsonNode = node[i];
 			if(GameConfiguration.IsVersionSupported( jsonNode ) == true)
 			{
-				MacGuffinDescription macGuffinIcon = new MacGuffinDescription( jsonNode );
-				if(!macGuffinsByTier.ContainsKey( macGuffinIcon.tier ))
+				MacGuffinDescription description = new MacGuffinDescription( jsonNode );
+				if(!macGuffinsByTier.ContainsKey( description.tier ))
 				{
-					macGuffinsByTier[macGuffinIcon.tier] = new List<MacGuffinDescription>();
+					macGuffinsByTier[description.tier] = new List<MacGuffinDescription>();
 				}
-				macGuffinsByTier[macGuffinIcon.tier].Add( macGuffinIcon );
-				macGuffins.Add( macGuffinIcon );
+				macGuffinsByTier[description.tier].Add( description );
+				macGuffins.Add( description );
 			}
 		}
 	}
