@@ -31,24 +31,24 @@ public class SystemCreditsController : BaseSystem {
 	
 	protected override void RegisterDataEvents() {
 		backButton.OnClick += OnBackButtonClicked;
-		scrollArea.OnScrollStart += OnScroll;
+		scrollArea.OnScrollStart += OnScrollStart;
 		scrollArea.OnRelease += OnScrollRelease;
 	}
 	
 	protected override void UnregisterDataEvents() {
 		backButton.OnClick -= OnBackButtonClicked;
-		scrollArea.OnScrollStart -= OnScroll;
+		scrollArea.OnScrollStart -= OnScrollStart;
 		scrollArea.OnRelease -= OnScrollRelease;
 	}
 	
-	private void OnScroll(tk2dUIScrollableArea obj) {
+	private void OnScrollStart(tk2dUIScrollableArea area) {
 		// While dragging, Update leaves the position to the scroll area and does not poll Escape.
 		manualScrolling = true;
 		manualScrollStartY = credits.transform.position.y;
 		manualScrollStartTime = Time.time;
 	}
 	
-	private void OnScrollRelease(tk2dUIScrollableArea obj) {
+	private void OnScrollRelease(tk2dUIScrollableArea area) {
 		manualScrolling = false;
 		manualScrollDeltaY = credits.transform.position.y - manualScrollStartY;
 		manualScrollDeltaTime = Time.time - manualScrollStartTime;
