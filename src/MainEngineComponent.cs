@@ -30,7 +30,7 @@ public class MainEngineComponent : BaseComponent
 		frameStartCallbacks.Add( callback );
 	}
 	
-	protected IEnumerator OnApplicationPause( bool flag )
+	protected IEnumerator OnApplicationPause( bool pauseStatus )
 	{
 		yield return null;
 	}
