@@ -12,7 +12,7 @@ public class MainMenuSceneData : BaseSceneData
 	/// </summary>
 	public static string LoadSceneName = "MainMenu";
 	
-	public bool HasSeendSplash
+	public bool HasSeenSplash
 	{
 		get{ return hasSeenSplash; }
 		set{ hasSeenSplash = value; }
