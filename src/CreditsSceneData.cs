@@ -8,6 +8,6 @@ public class CreditsSceneData : BaseSceneData
 
 	public static string LoadSceneName = "Credits";
 
-	public CreditsScene HelpScene { get { return (CreditsScene)scene; } }
+	public CreditsScene CreditsScene { get { return (CreditsScene)scene; } }
 	public override string SceneName { get { return LoadSceneName; } }
 }
