@@ -14,7 +14,7 @@ public class CurrencyManager
 	
 	public CurrencyManager()
 	{
-		currencies = new int[2];
+		currencies = new int[(int)CurrencyType.Count];
 		LoadValues();
 	}
 	
@@ -63,7 +63,7 @@ public class CurrencyManager
 	
 	public void SaveValues()
 	{		
-		for (int index = 0 ; index < 2 ; index++)
+		for (int index = 0 ; index < (int)CurrencyType.Count ; index++)
 		{
 			PlayerPrefs.SetInt(((CurrencyType)index).ToString(), currencies[index]);
 		}
@@ -76,7 +76,7 @@ public class CurrencyManager
 	
 	public void LoadValues()
 	{
-		for (int index = 0 ; index < 2 ; index++)
+		for (int index = 0 ; index < (int)CurrencyType.Count ; index++)
 		{
 			string key = ((CurrencyType)index).ToString();
 			currencies[index] = PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key) : defaultValues[index];
