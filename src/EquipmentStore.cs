@@ -186,12 +186,7 @@ public class EquipmentData
 				return false;
 		}
 
-		bool ok = total == 1;
-		if(ok)
-		{
-			return true;
-		}
-		return false;
+		return total == 1;
 	}
 
 
