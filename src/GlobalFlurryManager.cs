@@ -78,9 +78,7 @@ public class GlobalFlurryManager : MonoBehaviour
 	
 	public static void logEventWithParameters(string eventName, bool isTimed, Dictionary<string, string> parameters)
 	{	
-		Dictionary<string, string> passParams = parameters;
-		
-		FlurryAndroid.logEvent(eventName, passParams, isTimed);
+		FlurryAndroid.logEvent(eventName, parameters, isTimed);
 	}
 	
 	public static void endTimedEvent( string eventName )
