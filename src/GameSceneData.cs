@@ -15,8 +15,8 @@ public class GameSceneData : BaseSceneData
 	protected override void OnWillLoadScene()
 	{
 		int levelIndex = MainEngine.PlayerProgress.ExpeditionState.currentLevelIndex;
-		string lastIndexedLevelPack = MainEngine.PlayerProgress.ExpeditionState.currentLevelPack;
-		LoadSceneName = MainEngine.Levels.GetLevelConfiguration(lastIndexedLevelPack, levelIndex).SceneName;
+		string levelPackName = MainEngine.PlayerProgress.ExpeditionState.currentLevelPack;
+		LoadSceneName = MainEngine.Levels.GetLevelConfiguration(levelPackName, levelIndex).SceneName;
 	}
 	
 	/// <summary>
